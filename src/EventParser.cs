@@ -1,7 +1,5 @@
 using UnityEngine;
 
-public enum KeyResult { Miss = 0, Ok = 1, Good = 2, Perfect = 3 };
-
 public class EventParser : MonoBehaviour 
 {
 	/// <summary>

@@ -90,7 +90,7 @@ public class GuiController : MonoBehaviour
 				// shift particle effects on the x-axis
 				newPos = effectLongKey.position;
 				if (playController != null) {
-					if (playController.mode == PlayController.PlayMode.Keyboard)
+					if (playController.mode == PlayMode.Keyboard)
 						newPos.x += keyPos[i] * 0.6f;
 					else
 						newPos.x += drumPos[i];
@@ -112,7 +112,7 @@ public class GuiController : MonoBehaviour
 				// shift particle effects on the x-axis
 				newPos = effectHit.position;
 				if (playController != null) {
-					if (playController.mode == PlayController.PlayMode.Keyboard)
+					if (playController.mode == PlayMode.Keyboard)
 						newPos.x += keyPos[i];
 					else
 						newPos.x += drumPos[i];
@@ -375,7 +375,7 @@ public class GuiController : MonoBehaviour
 		Vector3 my_pos = defaultNotePos;
 
 		// shift notes of pressure keys
-		if (playController.mode == PlayController.PlayMode.Keyboard)
+		if (playController.mode == PlayMode.Keyboard)
 			my_pos.x += keyPos[key];
 		else
 			my_pos.x += drumPos[key];
@@ -595,7 +595,7 @@ public class GuiController : MonoBehaviour
 		Vector3 pos = defaultTagPos;
 		GameObject go = tagPool[key];
 
-		if (playController.mode == PlayController.PlayMode.Keyboard)
+		if (playController.mode == PlayMode.Keyboard)
 			pos.x += keyPos[key];
 		else
 			pos.x += drumPos[key];

@@ -10,7 +10,7 @@ public class NewsWindow : MonoBehaviour
 {
 	public GUISkin guiSkin;
 	public Texture2D closeButtonTexture;
-	private string serverPath = "http://203.0.113.10/apps/Adlib/Android/";
+	public string serverPath = "http://203.0.113.10/apps/Adlib/Android/";
 	private const string
 		newsIdFilename = "NewsId.txt",
 		newsLinkFilename = "NewsLink.txt",

@@ -54,7 +54,7 @@ public class PlayController : MonoBehaviour
         else
         {
             mode = PlayMode.Drum;
-            eventParser.SetPatch(patchs.Drums);
+            eventParser.SetPatch(MidiConstant.PATCH_DRUM);
         }
 
         playKeyCallBack = null;

@@ -299,7 +299,7 @@ public class ScoreController : MonoBehaviour
 		
 		if(table!=null)
 		{
-			playModeRatio=playController.mode==PlayMode.EasyMode?1.0f:0.6f;
+			playModeRatio=LevelController.easyKeyboard?1.0f:0.6f;
 			difficultyModeRatio=LevelController.isHardMode?0.0012f:0.0012f;
 			
 			passThreshold=(float)(table.note+table.shortNote*2+table.longNote*4)/table.playTime*(table.tempo-40)*playModeRatio*difficultyModeRatio;
