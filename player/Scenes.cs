@@ -190,7 +190,7 @@ public static class Scenes
 		news.guiSkin = skin;
 		news.closeButtonTexture = blank;
 		if (newsPath != null) {
-			typeof(NewsWindow).GetField("serverPath", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(news, newsPath);
+			news.serverPath = newsPath;
 		}
 		GameObject points = Obj("Point System", root);
 		points.AddComponent<PointController>();
@@ -443,7 +443,7 @@ public static class Scenes
 		string[] guages = { "Guage Left", "Guage Right" }, labels = { "Time Text", "Grade Text" };
 		for (int i = 0; i < 2; i++) {
 			GameObject guage = Obj(guages[i], null, i == 0 ? -2.2f : 2.2f, 0.6f, 4f);
-			Mesh(labels[i], guage, 0f, 1.2f, 0f, i == 0 ? "TIME" : "GRADE", white);
+			Model(labels[i], guage, 0f, 1.2f, 0f, white);	// faded by material alpha
 			for (int n = 1; n <= 20; n++) {
 				Model("scale" + n, guage, 0f, 0.05f * n, 0f, i == 0 ? new Color(0.3f, 0.8f, 1f, 1f) : gold);
 			}
