@@ -25,6 +25,7 @@ public class CryptoTests
 	}
 }
 
+[Collection("engine")]
 public class MidiParserTests
 {
 	static byte[] Track(params byte[] events)

@@ -1,5 +1,5 @@
 // Stand-in for the Unity 4 engine (UnityEngine.dll): the static services (Application, Screen, Time, Input, Debug,
-// PlayerPrefs, GUI, WWW), the Android locale and Game Center (Social), as a headless device answers them.
+// PlayerPrefs, GUI, WWW) and the Android locale, as a headless device answers them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
