@@ -110,6 +110,8 @@ public static class Program
 				Console.WriteLine("mesh " + go.name + ": " + mesh.text);
 			if (go.tag == "NoteClone")
 				Console.WriteLine("note at " + go.transform.position);
+			else if (go.GetComponent<ParticleSystem>()?.isPlaying == true)
+				Console.WriteLine("effect " + go.name);
 		}
 		foreach (GUI.Record r in Engine.gui)
 			Console.WriteLine(r);

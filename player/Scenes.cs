@@ -170,7 +170,7 @@ public static class Scenes
 	// A small effect prefab with a particle system; scripts Instantiate it at its own position.
 	static Transform Fx(string name, float x, float y, float z) {
 		GameObject go = Obj(name, null, x, y, z);
-		go.AddComponent<ParticleSystem>();
+		go.AddComponent<ParticleSystem>().isPlaying = true;	// plays on awake; the game Stops the ones it keeps for later
 		Engine.MakePrefab(go);
 		return go.transform;
 	}
