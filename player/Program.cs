@@ -110,9 +110,10 @@ public static class Program
 				Console.WriteLine("mesh " + go.name + ": " + mesh.text);
 			if (go.tag == "NoteClone")
 				Console.WriteLine("note at " + go.transform.position);
-			else if (go.GetComponent<ParticleSystem>()?.isPlaying == true)
-				Console.WriteLine("effect " + go.name);
 		}
+		string[] effects = Engine.objects.Where(o => o.activeInHierarchy && o.tag != "NoteClone" && o.GetComponent<ParticleSystem>()?.isPlaying == true).Select(o => o.name).ToArray();
+		if (effects.Length > 0)
+			Console.WriteLine("effects: " + string.Join(", ", effects.Distinct().Select(n => n + " x" + effects.Count(e => e == n))));
 		foreach (GUI.Record r in Engine.gui)
 			Console.WriteLine(r);
 	}
