@@ -111,6 +111,9 @@ public static class Program
 			if (go.tag == "NoteClone")
 				Console.WriteLine("note at " + go.transform.position);
 		}
+		string[] effects = Engine.objects.Where(o => o.activeInHierarchy && o.tag != "NoteClone" && o.GetComponent<ParticleSystem>()?.isPlaying == true).Select(o => o.name).ToArray();
+		if (effects.Length > 0)
+			Console.WriteLine("effects: " + string.Join(", ", effects.Distinct().Select(n => n + " x" + effects.Count(e => e == n))));
 		foreach (GUI.Record r in Engine.gui)
 			Console.WriteLine(r);
 	}
