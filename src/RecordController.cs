@@ -573,7 +573,7 @@ public class RecordController : MonoBehaviour
 					// group is re-emitted when the cloud save is rewritten.
 					int l = level;
 					level = LevelController.maxLevel;
-					cloudOthers[level] += "Level," + l;
+					cloudOthers[level] += ",Level," + l;
 				}
 
 				// Copies trailing fields up to the next "Level" marker; empty fields, such as the
