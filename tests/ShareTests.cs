@@ -78,7 +78,7 @@ public static class Level1
 public class ShareTests
 {
 	// Home at level 4 ("5. Move"), which asks for a share today; the FB and Twitter buttons at the right edge.
-	const string ToMove = "wait 3;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;";
+	public const string ToMove = "wait 3;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;";
 	public const string Fb = "tap 0.96 0.56;wait 1;", Twitter = "tap 0.96 0.44;wait 1;", Ok = "click OK;wait 0.1;";
 	const string FbButton = "button \"\" at (942, 299", TwitterButton = "button \"\" at (942, 391", AppText = "Just played Adlib and it's really great: ";
 
@@ -191,8 +191,7 @@ public class ShareRuleTests
 	public void AFailedShareSaysSoAndLeavesTheButtonToRetry()
 	{
 		Facebook.failNextPost = "500: internal server error";
-		string[] s = RunInProcess("share-fail", "wait 3;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;"
-			+ ShareTests.Fb + "screen;" + ShareTests.Ok + "screen;" + ShareTests.Fb + "screen").Split("== screen:");
+		string[] s = RunInProcess("share-fail", ShareTests.ToMove + ShareTests.Fb + "screen;" + ShareTests.Ok + "screen;" + ShareTests.Fb + "screen").Split("== screen:");
 		Assert.Contains("label \"The sharing was fail.", s[1]);
 		Assert.Contains("button \"\" at (942, 299", s[2]);
 		Assert.DoesNotContain("\"Play\"", s[2]);
