@@ -9,9 +9,11 @@ public sealed class PlayerRun
 	public string output, errors;
 	public readonly string data;
 
-	public PlayerRun(string name)
+	/// <summary>A device of its own; one made with <paramref name="sameCloud"/> sits beside that one and shares its cloud.</summary>
+	public PlayerRun(string name, PlayerRun sameCloud = null)
 	{
-		data = Path.Combine(Path.GetTempPath(), "player-tests", name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+		string parent = sameCloud != null ? Path.GetDirectoryName(sameCloud.data) : Path.Combine(Path.GetTempPath(), "player-tests", name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+		data = Path.Combine(parent, name);
 		Directory.CreateDirectory(data);
 	}
 

@@ -9,7 +9,6 @@ public class RecordTests
 {
 	const string Date = "2026-03-10 12:00:00", Lang = "en_US.UTF-8", Status = "click Status;wait 0.5;screen;";
 
-	// Each test signs in its own Google user: the cloud folder sits beside every test's --data folder.
 	static string User() { return "u" + Guid.NewGuid().ToString("N").Substring(0, 8); }
 	static string Cloud(PlayerRun run, string user) { return Path.GetFullPath(Path.Combine(run.data, "..", "cloud", user, "0.txt")); }
 	static void SetCloud(PlayerRun run, string user, string list)
@@ -42,7 +41,7 @@ public class RecordTests
 	public void SignInSyncsTheRecordsWithTheCloud()
 	{
 		string user = User();
-		PlayerRun first = new PlayerRun("records-first"), second = new PlayerRun("records-second");
+		PlayerRun first = new PlayerRun("records-first"), second = new PlayerRun("records-second", first);
 		first.Run(Level1.Play() + "screen", Date, Lang, "--google-user", user);
 		string score = Score(first).Replace(",", "");
 		Assert.Equal("Level,1," + score + ",1,1,", File.ReadAllText(Cloud(first, user)));
