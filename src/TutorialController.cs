@@ -379,9 +379,8 @@ public class TutorialController : MonoBehaviour {
 			time += fadeSpeed * Time.deltaTime;
 			tutorialText.color = Color.Lerp(Color.clear, colorTextFull, time);
 			tutorialPointer.color = Color.Lerp(Color.clear, colorPointerFull, time);
-			// time only increases from 0, so this is true on the first frame and the fade-in
-			// finishes immediately.
-			if (time >= 0) {
+			// The fade-in ends when time reaches 1, as the fade-out does.
+			if (time >= 1) {
 				tutorialText.color = colorTextFull;
 				tutorialPointer.color = colorPointerFull;
 				// Steps that set wait must be advanced by a collision callback and not by the Next
