@@ -144,4 +144,124 @@ public class PlayTests
 		Assert.Matches("label \"" + Value(passed, "Score Value") + "\"", screens[2]);
 		Assert.Contains("texture Master Stamp", screens[3]);
 	}
+
+	[Fact]
+	public void TapsAreJudgedByTheirDistanceFromTheNoteAndLongNotesMustBeHeld()
+	{
+		// Level 1, hard, 107 bpm: 856 ticks a second, a frame is 14.3 ticks; Perfect within 80 ticks (1/6 beat),
+		// Good 160, Ok 240 (1/2 beat). Notes 1-3 are tapped 8 frames early, 8 late and 14 late, note 4 is let fall;
+		// the first long note is held to its end (Perfect twice), the second let go after a third (long miss).
+		var breeze = Taps.Notes("Episode0/Breeze");
+		int[] longs = Enumerable.Range(0, breeze.Count).Where(i => breeze[i].isLong && breeze[i].key != 13).Take(2).ToArray();
+		Taps t = new Taps().Wait(180).Slide(true).Click("Mode:EASY").Wait(30).Click("Play");
+		int start = t.frame + Taps.intro;
+		int[] offset = { 0, -8, 8, 14 };
+		t.Play(breeze, start, true, 0, longs[1] + 1, i =>
+		{
+			if (i >= 1 && i <= 3 || i == longs[1])
+			{
+				t.WaitTo(start + breeze[i].frame + (i <= 3 ? offset[i] : 0));
+				if (i == longs[1])
+					t.Hold(Taps.KeyX(breeze[i].key), breeze[i].length / 3);
+				else
+					t.Tap(Taps.KeyX(breeze[i].key));
+			}
+			return (i == 0 || i > 4) && i != longs[1];
+		}).Wait(60).Tap(0.05, 0.95).Wait(180).Add("screen", 0);
+		PlayerRun run = new PlayerRun("play-judge");
+		run.Run(t.text.ToString(), args: new[] { "--google-user", Guid.NewGuid().ToString("N") });
+		Assert.Equal("", run.errors);
+		AssertTable(run.Screen, longs[1] + 1 - 4 + 1, 2, 1, 2);
+	}
+
+	[Fact]
+	public void PauseStopsTheNotesResumeGoesBackAFlightAndHomeLeaves()
+	{
+		var breeze = Taps.Notes("Episode0/Breeze Easy");
+		Taps t = new Taps().Wait(180).Slide(true).Click("Play");
+		t.Play(breeze, t.frame + Taps.intro, false, 0, 10).Wait(30).Tap(0.05, 0.95).Wait(60).Add("screen", 0).Wait(60).Add("screen", 0)
+			.Click("Resume").Wait(300).Add("screen", 0).Add("pause", 0).Wait(60).Add("resume", 0).Wait(180).Add("screen", 0)
+			.Click("Home").Wait(300).Add("screen", 0);
+		PlayerRun run = new PlayerRun("play-pause");
+		string[] screens = run.Run(t.text.ToString(), args: new[] { "--google-user", Guid.NewGuid().ToString("N") }).Split("== screen:");
+		Assert.Equal("", run.errors);
+		Func<string, string> notes = screen => string.Join("\n", screen.Split('\n').Where(l => l.StartsWith("note at")));
+		// The pause dialog is the result page with Resume; the notes in flight stand still.
+		Assert.Contains("button \"Resume\"", screens[1]);
+		AssertTable(screens[1], 10, 0, 0, 0);
+		Assert.NotEqual("", notes(screens[1]));
+		Assert.Equal(notes(screens[1]), notes(screens[2]));
+		// Resume: the intro again, then notes fall from a note's flight (480 / 107 = 4 s) before the paused point.
+		Assert.Contains("<EventParser.Resume>", run.output);
+		Assert.NotEqual("", notes(screens[3]));
+		Assert.NotEqual(notes(screens[2]), notes(screens[3]));
+		// The app suspended and back during play: the same dialog (GameState.Broken).
+		Assert.Contains("Game is broken !", run.output);
+		Assert.Contains("button \"Resume\"", screens[4]);
+		Func<string, int> seconds = screen => int.Parse(Regex.Match(Value(screen, "Time Value"), "0 m (\\d+) s").Groups[1].Value);
+		Assert.InRange(seconds(screens[4]), seconds(screens[1]) - 4, seconds(screens[1]));
+		Assert.Contains("text Level Name: 2. Breeze", screens[5]);
+	}
+
+	[Fact]
+	public void SuperDrummerIsLockedAndItsDemoFallsOnTheFourDrums()
+	{
+		// Level 26 is in episode 2: without a licence or points it offers Purchase (billing answers unpaid) and the
+		// short demo, not Play; the demo shows the drum scene, its notes in the four drum lanes.
+		PlayerRun run = new PlayerRun("play-drum");
+		string drag = "drag 0.8 0.5 0.2 0.5 0.3\nwait 1.5\n";
+		string[] screens = run.Run("wait 3\nclick 2\nwait 2\n" + string.Concat(Enumerable.Repeat(drag, 6)) + "screen\nclick Demo\nwait 6\nscreen",
+			args: new[] { "--google-user", Guid.NewGuid().ToString("N") }).Split("== screen:");
+		Assert.Equal("", run.errors);
+		Assert.Contains("text Level Name: 7. Super Drummer", screens[1]);
+		Assert.Contains("button \"Purchase\"", screens[1]);
+		Assert.DoesNotContain("button \"Play\"", screens[1]);
+		Assert.StartsWith(" Super Drummer ==", screens[2]);
+		string[] lanes = Regex.Matches(screens[2], "note at \\((-?[0-9.]+),").Select(m => m.Groups[1].Value).Distinct().ToArray();
+		Assert.Subset(new HashSet<string> { "-0.50", "-0.15", "0.15", "0.50" }, lanes.ToHashSet());
+		Assert.True(lanes.Length >= 3);
+	}
+
+	[Fact]
+	public void GetKeyMapsTheBottomQuarterToTheBendWheelAndWhiteKeysOrToTheFourDrums()
+	{
+		MethodInfo getKey = typeof(PlayController).GetMethod("GetKey", BindingFlags.NonPublic | BindingFlags.Instance);
+		PlayController play = new GameObject("Keys").AddComponent<PlayController>();
+		Func<double, double, byte> key = (x, y) => (byte)getKey.Invoke(play, new object[] { new Vector2((float)(x * Screen.width), (float)(y * Screen.height)) });
+		Assert.Equal(new byte[] { 13, 0, 0, 2, 4, 5, 7, 9, 11, 12, 14 }, new[] { 0.05, 0.15, 0.25, 0.35, 0.45, 0.55, 0.65, 0.75, 0.85, 0.95, 0.5 }
+			.Select(x => key(x, x == 0.5 ? 0.3 : 0.02)));
+		play.mode = PlayMode.Drum;
+		Assert.Equal(new byte[] { 1, 3, 6, 8, 14 }, new[] { 0.1, 0.3, 0.6, 0.9, 0.5 }.Select(x => key(x, x == 0.5 ? 0.3 : 0.2)));
+	}
+
+	[Fact]
+	public void ArmedKeyPoolJudgesEachKeysNotesFirstInFirstOut()
+	{
+		ArmedKeyPool pool = new ArmedKeyPool();
+		for (uint tick = 100; tick <= 800; tick += 100)
+			pool.NewArmedKey(3).tickStart = tick;
+		pool.NewArmedKey(5).tickStart = 150;
+		pool.DeleteArmedKey(3);
+		pool.NewArmedKey(3).tickStart = 900;	// the ring's freed first slot, read after the seven before it
+		List<uint> order = new List<uint>();
+		for (ArmedKey k; (k = pool.GetArmedKey(3)).tickStart != 0; pool.DeleteArmedKey(3))
+			order.Add(k.tickStart);
+		Assert.Equal(new uint[] { 200, 300, 400, 500, 600, 700, 800, 900 }, order);
+		Assert.Equal(150u, pool.GetArmedKey(5).tickStart);
+	}
+
+	[Fact]
+	public void ResultTableCountsUpByTheHighestDifferingDigit()
+	{
+		MethodInfo match = typeof(ResultTable).GetMethod("Match", BindingFlags.NonPublic | BindingFlags.Instance);
+		ResultTable table = new GameObject("Table").AddComponent<ResultTable>();
+		Func<int, int, List<int>> steps = (from, to) =>
+		{
+			List<int> list = new List<int>();
+			for (int v = from; v != to && list.Count < 50; list.Add(v = (int)match.Invoke(table, new object[] { v, to }))) { }
+			return list;
+		};
+		Assert.Equal(new[] { 1000, 1100, 1200, 1210, 1220, 1230, 1231, 1232, 1233, 1234 }, steps(0, 1234));
+		Assert.Equal(new[] { -100, -110, -120 }, steps(0, -120));
+	}
 }
