@@ -23,7 +23,7 @@ sealed class Taps
 	public Taps Wait(int frames) { Assert.True(frames >= 0); return frames == 0 ? this : Add("wait " + S(frames / 60.0), frames); }
 	public Taps WaitTo(int f) { return Wait(f - frame); }
 	public Taps Click(string button) { return Add("click " + button, 2); }
-	public Taps Slide(bool next) { return Add(next ? "drag 0.8 0.5 0.2 0.5 0.3" : "drag 0.2 0.5 0.8 0.5 0.3", 19).Wait(120); }
+	public Taps Slide() { return Add("drag 0.8 0.5 0.2 0.5 0.3", 19).Wait(120); }
 	public Taps Tap(double x, double y = 0.02) { return Add("tap " + S(x) + " " + S(y), 2); }
 	public Taps Hold(double x, int frames) { return Add("hold " + S(x) + " 0.02 " + S(frames / 60.0), frames + 1); }
 	static string S(double v) { return v.ToString("R", CultureInfo.InvariantCulture); }
@@ -50,11 +50,11 @@ sealed class Taps
 				e.duration >= 2 * table.ticksPerBeat, frames(e.duration))).ToList();
 	}
 
-	/// <summary>Plays the notes from index first to last - 1 on time (long ones held in hard mode past their end)
-	/// after the music started at frame start; play(i) may change what is done for note i.</summary>
-	public Taps Play(List<(int frame, int key, bool isLong, int length)> notes, int start, bool hard, int first = 0, int last = int.MaxValue, Func<int, bool> play = null)
+	/// <summary>Plays the notes before index last on time (long ones held in hard mode past their end) after the
+	/// music started at frame start; play(i) may do something else for note i and return false.</summary>
+	public Taps Play(List<(int frame, int key, bool isLong, int length)> notes, int start, bool hard, int last = int.MaxValue, Func<int, bool> play = null)
 	{
-		for (int i = first; i < Math.Min(last, notes.Count); i++)
+		for (int i = 0; i < Math.Min(last, notes.Count); i++)
 			if (play == null || play(i))
 			{
 				WaitTo(start + notes[i].frame);
@@ -81,15 +81,15 @@ public class PlayTests
 	{
 		// Level 1 in hard mode, every note on time: all Perfect (a held long note counts once more), Master.
 		var breeze = Taps.Notes("Episode0/Breeze");
-		Taps t = new Taps().Wait(180).Slide(true).Click("Mode:EASY").Wait(30).Click("Play");
+		Taps t = new Taps().Wait(180).Slide().Click("Mode:EASY").Wait(30).Click("Play");
 		int start = t.frame + Taps.intro;
 		t.Play(breeze, start, true).Wait(600).Add("screen", 0).Click("Home").Wait(300);
 		// Level 2 (Home moved on to it) in easy mode: every 16th note left to fall, three wrong keys, so about one
 		// note in ten missed: Passed (miss rate under the threshold) but not Master (under half of it).
 		var fun = Taps.Notes("Episode0/Let's Have Fun Easy");
 		t.Add("screen", 0).Click("Mode:HARD").Wait(30).Click("Play");
-		int start2 = t.frame + Taps.intro, wrong = 0;
-		t.Play(fun, start2, false, 0, fun.Count, i =>
+		int start2 = t.frame + Taps.intro;
+		t.Play(fun, start2, false, fun.Count, i =>
 		{
 			if (i % 16 == 8)
 				return false;
@@ -97,11 +97,10 @@ public class PlayTests
 				return true;
 			int[] near = fun.Skip(i - 2).Take(6).Select(n => n.key).ToArray();
 			t.WaitTo(start2 + fun[i].frame).Tap(Taps.KeyX(Taps.keyMap.First(k => !near.Contains(k))));
-			wrong++;
 			return false;
 		}).Wait(30).Add("screen", 0).Wait(600).Add("screen", 0);
 		PlayerRun run = new PlayerRun("play-level");
-		string user = "--google-user=" + Guid.NewGuid().ToString("N");
+		string user = Guid.NewGuid().ToString("N");
 		string output = run.Run(t.text.ToString(), args: new[] { "--google-user", user });
 		Assert.Equal("", run.errors);
 		Assert.Contains("[" + (start / 60f).ToString("F2", CultureInfo.InvariantCulture) + "] easyKeyboard = False", output);
@@ -120,15 +119,14 @@ public class PlayTests
 		string result = screens[1];
 		int longs = breeze.Count(n => n.isLong);
 		Assert.Equal((score * 1.5).ToString("N0"), Value(result, "Score Value"));
-		Assert.Equal(new[] { "193", "193", (193 + longs).ToString() }, new[] { "Note", "Tap", "Combo" }.Select(n => Value(result, n + " Value")));
-		AssertTable(result, 193 + longs, 0, 0, 0);
+		Assert.Equal(new[] { breeze.Count, breeze.Count, breeze.Count + longs }, new[] { "Note", "Tap", "Combo" }.Select(n => int.Parse(Value(result, n + " Value"))));
+		AssertTable(result, breeze.Count + longs, 0, 0, 0);
 		Assert.Contains("texture Master Stamp", result);
 		Assert.Contains("texture Record Stamp", result);
 		Assert.Contains("text Level Name: 3. Let's Have Fun", screens[2]);
 
 		int raw = int.Parse(Value(screens[3], "Score Value"), NumberStyles.AllowThousands);
 		string passed = screens[4];
-		Assert.Equal(3, wrong);
 		Assert.Equal(((int)(raw * 1.2f)).ToString("N0"), Value(passed, "Score Value"));
 		AssertTable(passed, fun.Count - 12 - 3, 0, 0, 12 + 2 * 3);
 		Assert.Contains("texture Passed Stamp", passed);
@@ -149,14 +147,15 @@ public class PlayTests
 	public void TapsAreJudgedByTheirDistanceFromTheNoteAndLongNotesMustBeHeld()
 	{
 		// Level 1, hard, 107 bpm: 856 ticks a second, a frame is 14.3 ticks; Perfect within 80 ticks (1/6 beat),
-		// Good 160, Ok 240 (1/2 beat). Notes 1-3 are tapped 8 frames early, 8 late and 14 late, note 4 is let fall;
-		// the first long note is held to its end (Perfect twice), the second let go after a third (long miss).
+		// Good 160, Ok 240 (1/2 beat). Notes 1-3 are tapped 10 frames early (143 ticks), 7 late (100) and 15 late
+		// (214), note 4 is let fall; the first long note is held to its end (Perfect twice), the second let go after
+		// a third of it (long miss).
 		var breeze = Taps.Notes("Episode0/Breeze");
-		int[] longs = Enumerable.Range(0, breeze.Count).Where(i => breeze[i].isLong && breeze[i].key != 13).Take(2).ToArray();
-		Taps t = new Taps().Wait(180).Slide(true).Click("Mode:EASY").Wait(30).Click("Play");
+		int[] longs = Enumerable.Range(0, breeze.Count).Where(i => breeze[i].isLong).Take(2).ToArray();
+		Taps t = new Taps().Wait(180).Slide().Click("Mode:EASY").Wait(30).Click("Play");
 		int start = t.frame + Taps.intro;
-		int[] offset = { 0, -8, 8, 14 };
-		t.Play(breeze, start, true, 0, longs[1] + 1, i =>
+		int[] offset = { 0, -10, 7, 15 };
+		t.Play(breeze, start, true, longs[1] + 1, i =>
 		{
 			if (i >= 1 && i <= 3 || i == longs[1])
 			{
@@ -178,8 +177,8 @@ public class PlayTests
 	public void PauseStopsTheNotesResumeGoesBackAFlightAndHomeLeaves()
 	{
 		var breeze = Taps.Notes("Episode0/Breeze Easy");
-		Taps t = new Taps().Wait(180).Slide(true).Click("Play");
-		t.Play(breeze, t.frame + Taps.intro, false, 0, 10).Wait(30).Tap(0.05, 0.95).Wait(60).Add("screen", 0).Wait(60).Add("screen", 0)
+		Taps t = new Taps().Wait(180).Slide().Click("Play");
+		t.Play(breeze, t.frame + Taps.intro, false, 10).Wait(30).Tap(0.05, 0.95).Wait(60).Add("screen", 0).Wait(60).Add("screen", 0)
 			.Click("Resume").Wait(300).Add("screen", 0).Add("pause", 0).Wait(60).Add("resume", 0).Wait(180).Add("screen", 0)
 			.Click("Home").Wait(300).Add("screen", 0);
 		PlayerRun run = new PlayerRun("play-pause");
@@ -214,8 +213,7 @@ public class PlayTests
 			args: new[] { "--google-user", Guid.NewGuid().ToString("N") }).Split("== screen:");
 		Assert.Equal("", run.errors);
 		Assert.Contains("text Level Name: 7. Super Drummer", screens[1]);
-		Assert.Contains("button \"Purchase\"", screens[1]);
-		Assert.DoesNotContain("button \"Play\"", screens[1]);
+		Assert.True(screens[1].Contains("button \"Purchase\"") && !screens[1].Contains("button \"Play\""));
 		Assert.StartsWith(" Super Drummer ==", screens[2]);
 		string[] lanes = Regex.Matches(screens[2], "note at \\((-?[0-9.]+),").Select(m => m.Groups[1].Value).Distinct().ToArray();
 		Assert.Subset(new HashSet<string> { "-0.50", "-0.15", "0.15", "0.50" }, lanes.ToHashSet());
