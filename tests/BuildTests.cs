@@ -25,6 +25,10 @@ public class CryptoTests
 	}
 }
 
+/// <summary>Tests that run the engine in this process share its static state, so they run one at a time.</summary>
+[CollectionDefinition("engine", DisableParallelization = true)]
+public class EngineCollection { }
+
 [Collection("engine")]
 public class MidiParserTests
 {

@@ -109,11 +109,8 @@ public class HomeTests
 	}
 }
 
-[CollectionDefinition("HomeEngine", DisableParallelization = true)]
-public class HomeEngineCollection { }
-
 /// <summary>LevelController's level order rules; the active level is static state, so these run apart.</summary>
-[Collection("HomeEngine")]
+[Collection("engine")]
 public class LevelOrderTests
 {
 	[Fact]

@@ -99,7 +99,7 @@ public class LockTests
 
 /// <summary>A paid purchase: billing answers paid only when this test sets it, so the game runs in the test's own
 /// process (a fresh start of the engine, as the player does it); the relaunch runs the player on the same storage.</summary>
-[Collection("HomeEngine")]
+[Collection("engine")]
 public class PaidPurchaseTests
 {
 	static void Frames(float seconds)

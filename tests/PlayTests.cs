@@ -67,6 +67,7 @@ sealed class Taps
 	}
 }
 
+[Collection("engine")]
 public class PlayTests
 {
 	static string Value(string screen, string name) { return Regex.Match(screen, "text " + name + ": (.*)").Groups[1].Value; }
