@@ -2,7 +2,7 @@
 // GPGToastPlacement and GPGScore, as RecordController calls them. One local player, named by
 // PlayGameServices.localPlayerName (the player's --google-user NAME), signs in when asked. Scores
 // and achievements are kept in googleplay.txt under the device's storage (Engine.dataPath); cloud
-// data is kept per player and key under PlayGameServices.cloudPath, which by default is the folder
+// data is kept per player and key under PlayGameServices.cloudPath, the folder
 // "cloud" beside the storage folder, so two devices (--data folders side by side) with the same
 // Google user share it. Answers come on a later frame (Engine.Later), as from the device plugin.
 using System;
@@ -52,11 +52,9 @@ public static class PlayGameServices {
 	// Settings of the host (the player program or a test).
 	// The Google user of this device (--google-user NAME); it is also the player id sent on sign-in.
 	public static string localPlayerName = "player1";
-	// Folder of the cloud data; null means Path.Combine(Engine.dataPath, "..", "cloud").
-	static string cloudFolder;
+	// Folder of the cloud data: "cloud" beside the device's storage, so devices side by side share it.
 	public static string cloudPath {
-		get { return cloudFolder ?? Path.GetFullPath(Path.Combine(Engine.dataPath, "..", "cloud")); }
-		set { cloudFolder = value; }
+		get { return Path.GetFullPath(Path.Combine(Engine.dataPath, "..", "cloud")); }
 	}
 
 	// What init and the toast settings were given (recorded only).
