@@ -6,8 +6,8 @@ using UnityEngine;
 
 public static class Scenes
 {
-	// NewsWindow.serverPath of the Level Controller prefab (the player's --news); null keeps the script's value.
-	public static string newsPath;
+	// NewsWindow.serverPath of the Level Controller prefab (the player's --news).
+	static string newsPath;
 
 	// Where notes fly to (GuiController.SetPhysics); they start at (keyX, 6, 10.5), so z must stay below 10.5.
 	static readonly Vector3 target = new Vector3(0f, -0.25f, 0.5f);
@@ -189,9 +189,7 @@ public static class Scenes
 		NewsWindow news = root.AddComponent<NewsWindow>();
 		news.guiSkin = skin;
 		news.closeButtonTexture = blank;
-		if (newsPath != null) {
-			news.serverPath = newsPath;
-		}
+		news.serverPath = newsPath;
 		GameObject points = Obj("Point System", root);
 		points.AddComponent<PointController>();
 		// The purse, top right, is a button (PointController.pursePos); the costs sit above the Demo and Play buttons.
