@@ -176,8 +176,7 @@ public static class Scenes
 	}
 
 	static Texture Photo(int level) {
-		Texture photo = Resources.Load(LevelController.GetEnLevelName(level) + " Photo") as Texture;
-		return photo ?? new Texture2D(1024, 768);
+		return Resources.Load(LevelController.GetEnLevelName(level) + " Photo") as Texture;
 	}
 
 	// ---- prefabs ----

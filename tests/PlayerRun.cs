@@ -33,11 +33,13 @@ public sealed class PlayerRun
 		using (Process p = Process.Start(start))
 		{
 			var err = p.StandardError.ReadToEndAsync();
+			var read = p.StandardOutput.ReadToEndAsync();
 			p.StandardInput.Write(commands.Replace(";", "\n") + "\n");
 			p.StandardInput.Close();
-			output = p.StandardOutput.ReadToEnd();
+			if (!p.WaitForExit(300000))
+				p.Kill(true);
+			output = read.Result;
 			errors = err.Result;
-			p.WaitForExit();
 		}
 		return output;
 	}

@@ -143,7 +143,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return owner; } }
 		public Transform transform { get { return owner.transform; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
 		public GUIText guiText { get { return owner.guiText; } }
@@ -177,7 +176,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			Coroutine handle = new Coroutine(routine);
+			Coroutine handle = new Coroutine();
 			coroutines.Add(routine);
 			Engine.Step(this, routine);
 			return handle;
@@ -186,8 +185,7 @@ namespace UnityEngine
 
 	public sealed class Coroutine
 	{
-		internal readonly IEnumerator routine;
-		internal Coroutine(IEnumerator routine) { this.routine = routine; }
+		internal Coroutine() { }
 	}
 
 	public class YieldInstruction { }
@@ -205,7 +203,7 @@ namespace UnityEngine
 		public RequireComponent(Type type) { this.type = type; }
 	}
 
-	public sealed class Transform : Component, IEnumerable
+	public sealed class Transform : Component
 	{
 		Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -226,8 +224,6 @@ namespace UnityEngine
 			}
 		}
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
-		public IEnumerator GetEnumerator() { return children.GetEnumerator(); }
 
 		Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
 

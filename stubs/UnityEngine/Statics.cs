@@ -69,7 +69,7 @@ namespace UnityEngine
 		public static readonly Compass compass = new Compass();
 		public static readonly Gyroscope gyro = new Gyroscope();
 		/// <summary>Keys held down; the player presses none (keys are read only on editor platforms).</summary>
-		public static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
 		/// <summary>The host's finger: touching or not, at screen fractions from the bottom left.</summary>
 		public static void SetTouch(bool touching, float x, float y)
@@ -261,7 +261,8 @@ namespace UnityEngine
 		public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
 		public bool isDone { get { return true; } }
 
-		/// <summary>A real GET for http addresses, a file read for file://; done before the next frame.</summary>
+		/// <summary>A real GET for http addresses, a file read for file://; done at once (the frame waits for it), so that
+		/// every run gives the same frames.</summary>
 		public WWW(string url)
 		{
 			try
