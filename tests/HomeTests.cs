@@ -1,10 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>Issue 3: the game starts on Home; browsing, mode, status and relaunch, driven through the player.</summary>
+[Collection("engine")]
 public class HomeTests
 {
 	/// <summary>Runs the player on the run's device, signed in to Google Play as a player of its own, so that no
@@ -40,9 +42,13 @@ public class HomeTests
 		Assert.Contains("button \"Play\"", s[0]);
 		Assert.DoesNotContain("button \"Demo\"", s[0]);
 		Assert.Contains("<ParseFile>: Episode0/Home", run.output);
-		// The tune starts after the fade-in and, played by the demo path (Home has no PlayController), again each
-		// time its events and the demo end delay are over (about every 29 s).
-		Assert.Equal(3, Regex.Matches(run.output, "<EventParser.Reset>").Count);
+		// The tune starts after the fade-in and, played by the demo path (Home has no PlayController), again when
+		// the demo end delay (4 s) after its last note is over.
+		double end = Taps.Notes("Episode0/Home").Max(n => n.frame + n.length) / 60.0;
+		double[] resets = Regex.Matches(run.output, @"\[([\d.]+)\] <EventParser.Reset>").Select(m => double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+		Assert.Equal(3, resets.Length);
+		for (int i = 1; i < resets.Length; i++)
+			Assert.InRange(resets[i] - resets[i - 1], end + 4, end + 4.05);
 		Assert.Equal("", run.errors);
 	}
 

@@ -80,9 +80,10 @@ public class PlayTests
 	[Fact]
 	public void PlayedLevelsShowTheirResultAndKeepTheirRecordsAfterARelaunch()
 	{
-		// Level 1 in hard mode, every note on time: all Perfect (a held long note counts once more), Master.
+		// Level 1 in hard mode, every note on time, after 1000 s on Home: all Perfect (a held long note counts once
+		// more), Master.
 		var breeze = Taps.Notes("Episode0/Breeze");
-		Taps t = new Taps().Wait(180).Slide().Click("Mode:EASY").Wait(30).Click("Play");
+		Taps t = new Taps().Wait(180 + 60000).Slide().Click("Mode:EASY").Wait(30).Click("Play");
 		int start = t.frame + Taps.intro;
 		t.Play(breeze, start, true).Wait(600).Add("screen", 0).Click("Home").Wait(300);
 		// Level 2 (Home moved on to it) in easy mode: every 16th note left to fall, three wrong keys, so about one

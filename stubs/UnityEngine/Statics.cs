@@ -44,7 +44,7 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float deltaTime { get { return Engine.frameTime; } }
+		public static float deltaTime { get { return Engine.inFixedStep ? 0.02f : Engine.frameTime; } }
 		public static float realtimeSinceStartup { get { return Engine.time; } }
 		public static int frameCount { get { return Engine.frame; } }
 	}
