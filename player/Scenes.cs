@@ -1,4 +1,4 @@
-// The player's scenes: builds in code, with the engine stand-in, the objects that the game's Unity scenes and prefabs hold (shared/scenes.md).
+// The player's scenes: builds in code, with the engine stand-in, the objects that the game's Unity scenes and prefabs hold.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

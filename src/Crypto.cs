@@ -9,8 +9,8 @@ using System.Text;
 public static class Crypto
 {
 	// Fixed key and IV, derived in code, so a value encrypted on one run decrypts on the next.
-	static readonly byte[] key = SHA256.HashData(Encoding.UTF8.GetBytes("Crypto.Key"));
-	static readonly byte[] iv = MD5.HashData(Encoding.UTF8.GetBytes("Crypto.IV"));
+	static readonly byte[] key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("Crypto.Key"));
+	static readonly byte[] iv = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes("Crypto.IV"));
 
 	/// <summary>Base64 of the AES-CBC encrypted UTF-8 text; null on null input or failure.</summary>
 	public static string Encrypt(string text)
@@ -21,8 +21,8 @@ public static class Crypto
 		{
 			using (Aes aes = Aes.Create())
 			{
-				aes.Key = key;
-				return Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes(text), iv));
+				byte[] plain = Encoding.UTF8.GetBytes(text);
+				return Convert.ToBase64String(aes.CreateEncryptor(key, iv).TransformFinalBlock(plain, 0, plain.Length));
 			}
 		}
 		catch (Exception)
@@ -40,8 +40,8 @@ public static class Crypto
 		{
 			using (Aes aes = Aes.Create())
 			{
-				aes.Key = key;
-				byte[] plain = aes.DecryptCbc(Convert.FromBase64String(encrypted), iv);
+				byte[] cipher = Convert.FromBase64String(encrypted);
+				byte[] plain = aes.CreateDecryptor(key, iv).TransformFinalBlock(cipher, 0, cipher.Length);
 				string text = new UTF8Encoding(false, true).GetString(plain);
 				// Garbage that happens to have valid padding still fails this round trip.
 				return Encrypt(text) == encrypted ? text : null;
@@ -56,7 +56,7 @@ public static class Crypto
 	/// <summary>Base64 of the SHA-256 of the UTF-8 text (null hashes as empty); the same in every process.</summary>
 	public static string Hash(string text)
 	{
-		return Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(text ?? string.Empty)));
+		return Convert.ToBase64String(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(text ?? string.Empty)));
 	}
 
 	/// <summary>Checksum of a version-1 high score: the sum of the value's four bytes, modulo 256.</summary>

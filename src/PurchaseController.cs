@@ -9,8 +9,6 @@ using UnityEngine;
 public class PurchaseController : MonoBehaviour {
 	public	delegate void	Callback(bool needUpdate);
 
-	enum Step { Hidden, Choose, Confirm, Wait, Message };
-
 	// Window size, fractions of the screen
 	const float windowWidth = 0.8f;
 	const float windowHeight = 0.6f;
@@ -33,9 +31,10 @@ public class PurchaseController : MonoBehaviour {
 	private	Rect		labelPos;
 	private	PointController	pointController;
 
-	// Callback function, cleared once called; the current step, episode, product and failure message
+	// Callback function, cleared once called; the current state (Show lists the products, or the
+	// failure message when there is one), episode, product and failure message
 	private	Callback	PurchaseCallBack;
-	private	Step		step;
+	private	UIState		state;
 	private	int			episode;
 	private	string		productId;
 	private	string		message;
@@ -47,30 +46,37 @@ public class PurchaseController : MonoBehaviour {
 		// Label and button rects are relative to the window, as GUI.ModalWindow draws in window space
 		windowPos = new Rect(Screen.width * (1 - windowWidth) / 2, Screen.height * (1 - windowHeight) / 2, Screen.width * windowWidth, Screen.height * windowHeight);
 		labelPos = new Rect(Screen.width * (windowWidth - labelWidth) / 2, Screen.height * 0.08f, Screen.width * labelWidth, Screen.height * labelHeight);
-		step = Step.Hidden;
+		state = UIState.Stop;
 		enabled = false;
 	}
 
 	void OnGUI () {
-		if (step != Step.Hidden) {
+		if (state != UIState.Stop) {
 			GUI.ModalWindow(0, windowPos, DoWindow, LanguageController.purchaseString, guiSkin.window);
 		}
 	}
 
 	// Draw content in window
 	void DoWindow(int id) {
-		switch (step) {
-		case Step.Choose:
+		switch (state) {
+		case UIState.Show:
+			if (message != null) {
+				GUI.Label(labelPos, message, guiSkin.label);
+				if (GUI.Button(ButtonPos(0.5f), LanguageController.okString, guiSkin.button)) {
+					Close(false);
+				}
+				break;
+			}
 			if (GUI.Button(ButtonPos(0.14f), ProductName(episodeProductPrefix + episode), guiSkin.button)) {
 				productId = episodeProductPrefix + episode;
-				step = Step.Confirm;
+				state = UIState.Confirm;
 			}
 			if (pointController.IsRechargeable(pointsUnit) && GUI.Button(ButtonPos(0.38f), ProductName(pointsProductId), guiSkin.button)) {
 				productId = pointsProductId;
-				step = Step.Confirm;
+				state = UIState.Confirm;
 			}
 			if (GUI.Button(ButtonPos(0.62f), LanguageController.restoreString, guiSkin.button)) {
-				step = Step.Wait;
+				state = UIState.Wait;
 				Billing.restore(RestoreDone);
 			}
 			if (GUI.Button(ButtonPos(0.86f), LanguageController.noString, guiSkin.button)) {
@@ -78,26 +84,19 @@ public class PurchaseController : MonoBehaviour {
 			}
 			break;
 
-		case Step.Confirm:
+		case UIState.Confirm:
 			GUI.Label(labelPos, LanguageController.purchaseConfirmationString + "\n\n" + ProductName(productId), guiSkin.label);
 			if (GUI.Button(ButtonPos(0.2f), LanguageController.noString, guiSkin.button)) {
 				Close(false);
 			}
 			if (GUI.Button(ButtonPos(0.8f), LanguageController.yesString, guiSkin.button)) {
-				step = Step.Wait;
+				state = UIState.Wait;
 				Billing.purchase(productId, PurchaseDone);
 			}
 			break;
 
-		case Step.Wait:
+		case UIState.Wait:
 			GUI.Label(labelPos, LanguageController.waitString, guiSkin.label);
-			break;
-
-		case Step.Message:
-			GUI.Label(labelPos, message, guiSkin.label);
-			if (GUI.Button(ButtonPos(0.5f), LanguageController.okString, guiSkin.button)) {
-				Close(false);
-			}
 			break;
 		}
 	}
@@ -129,7 +128,8 @@ public class PurchaseController : MonoBehaviour {
 
 		PurchaseCallBack = callback;
 		episode = LevelController.episode;
-		step = Step.Choose;
+		message = null;
+		state = UIState.Show;
 		// The store is only on the devices, as the share buttons are
 		if (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer) {
 			Fail(LanguageController.purchaseProhibitedString);
@@ -180,12 +180,12 @@ public class PurchaseController : MonoBehaviour {
 
 	void Fail(string text) {
 		message = text;
-		step = Step.Message;
+		state = UIState.Show;
 	}
 
 	// Close the window and call back once
 	void Close(bool needUpdate) {
-		step = Step.Hidden;
+		state = UIState.Stop;
 		enabled = false;
 		if (PurchaseCallBack != null) {
 			Callback callback = PurchaseCallBack;

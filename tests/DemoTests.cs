@@ -28,40 +28,31 @@ public class DemoTests
 	}
 
 	[Fact]
-	public void DemoOfLevel1PlaysToItsEndThenTheDemoResultPageAndNextGoesOnDemoing()
+	public void DemoOfLevel1PlaysUnjudgedToItsEndThenTheDemoResultPageAndNextGoesOnDemoing()
 	{
 		PlayerRun run = new PlayerRun("demo");
-		run.Run(ToLevel1 + "click Demo;wait 5;screen;wait 105;screen;click Next;wait 6;screen");
+		run.Run(ToLevel1 + "click Demo;wait 5;screen;wait 15;tap 0.2 0.02;tap 0.35 0.02;tap 0.45 0.02;screen;wait 90;screen;click Next;wait 6;screen");
 		string[] s = Screens(run);
 		Assert.Contains("Breeze ==", s[1]);
 		Assert.Contains("note at", s[1]);
 		Assert.DoesNotContain("Start Page", s[1]);
+		// Taps are not judged and nothing scores.
+		Assert.DoesNotMatch("mesh .*: (Perfect|Good|Ok|Miss)", s[2]);
+		Assert.DoesNotContain("Score Value", s[2]);
 		// The screenshot for sharing is written under --data and deleted when the scene goes.
 		Assert.Matches("Screenshot1 has been taken[^=]*== screen[^<]*Delete image file", run.output);
 		foreach (string button in new[] { "Comment", "Again", "Home", "Next" })
-			Assert.Contains("button \"" + button + "\"", s[2]);
-		Assert.DoesNotContain("Score Label", s[2]);
-		Assert.Contains("Let's Have Fun ==", s[3]);
-		Assert.Contains("note at", s[3]);
-		Assert.DoesNotContain("Start Page", s[3]);
-	}
-
-	[Fact]
-	public void DemoNeverScoresTapsAreNotJudgedAndNoRecordIsKept()
-	{
-		PlayerRun run = new PlayerRun("demo-score");
-		run.Run(ToLevel1 + "click Demo;wait 20;tap 0.2 0.02;tap 0.35 0.02;tap 0.45 0.02;screen;wait 95;screen;quit");
-		string[] s = Screens(run);
-		Assert.DoesNotMatch("mesh .*: (Perfect|Good|Ok|Miss)", s[1]);
-		Assert.DoesNotContain("Score Value", s[1]);
-		Assert.Contains("button \"Comment\"", s[2]);
-		Assert.DoesNotContain("Score Label", s[2]);
+			Assert.Contains("button \"" + button + "\"", s[3]);
+		Assert.DoesNotContain("Score Label", s[3]);
+		Assert.Contains("Let's Have Fun ==", s[4]);
+		Assert.Contains("note at", s[4]);
+		Assert.DoesNotContain("Start Page", s[4]);
+		// No record is kept.
 		Assert.False(File.Exists(Path.Combine(run.data, "analytics.txt")));
-		Assert.True(File.Exists(Path.Combine(run.data, "files", "AdlibScreenshot.png")));
 	}
 
 	[Fact]
-	public void LockedDemoOfLevel4ShowsTheShortDemoThenItsResultAndTheLockStays()
+	public void LockedDemoOfLevel4PlaysOnlyTheTenSecondsFrom60To70ThenItsResultAndTheLockStays()
 	{
 		PlayerRun run = new PlayerRun("locked-demo");
 		run.Run(ToLevel4 + "screen;click Demo;wait 2;screen;wait 14;screen;click Home;wait 6;screen");
@@ -73,27 +64,16 @@ public class DemoTests
 		Assert.DoesNotContain("Start Page", s[2]);
 		Assert.Contains("button \"Home\"", s[3]);
 		Assert.DoesNotContain("button \"Comment\"", s[3]);
+		// The notes of 60 s are made one flight time (480 / tempo s) ahead, and the demo ends when the tune reaches 70 s.
+		float start = LogTime(run.output, "<LoadLevel> Move");
+		int tempo = int.Parse(Regex.Match(run.output.Substring(run.output.IndexOf("<LoadLevel>")), @"Tempo = (\d+)").Groups[1].Value);
+		float end = LogTime(run.output, "Screenshot1 has been taken");
+		Assert.InRange(end - start, 10 + 480 / tempo, 10 + 480 / tempo + 0.1f);
 		Assert.Contains("Home ==", s[4]);
 		Assert.Contains("Level Name: 5. Move", s[4]);
 		Assert.Contains("button \"Demo\"", s[4]);
 		Assert.DoesNotContain("button \"Play\"", s[4]);
 		Assert.DoesNotContain("License", File.ReadAllText(Path.Combine(run.data, "PlayerPrefs.txt")));
-	}
-
-	[Fact]
-	public void LockedDemoPlaysOnlyTheTenSecondsFrom60To70AfterTheNotesLead()
-	{
-		// Jingle Bells: episode 1, no licence and no points. The notes of 60 s are made one flight time
-		// (480 / tempo s) ahead, and the demo ends when the tune reaches 70 s.
-		PlayerRun run = new PlayerRun("locked-window");
-		run.Run("wait 3;click 1;wait 3;click Demo;wait 1;screen;wait 15;screen");
-		string[] s = Screens(run);
-		Assert.Contains("Demo Text: This is free short demo", s[1]);
-		Assert.Contains("button \"Again\"", s[2]);
-		float start = LogTime(run.output, "<LoadLevel> Jingle Bells");
-		int tempo = int.Parse(Regex.Match(run.output.Substring(run.output.IndexOf("<LoadLevel>")), @"Tempo = (\d+)").Groups[1].Value);
-		float end = LogTime(run.output, "Screenshot1 has been taken");
-		Assert.InRange(end - start, 10 + 480 / tempo, 10 + 480 / tempo + 0.1f);
 	}
 
 	[Fact]

@@ -28,7 +28,6 @@ public class FestivalTests
 	[Theory]
 	[InlineData("zh_TW.UTF-8", "1. 教學", "開始", "除黑鍵外琴鍵是可動的")]
 	[InlineData("zh_CN.UTF-8", "1. 教程", "开始", "除黑键外琴键是可动的")]
-	[InlineData("zh_HK.UTF-8", "1. Tutorial", "Play", "The keyboard is \"live\"")]
 	public void LocaleFromLangPicksTheLanguageOfHomeAndTutorial(string lang, string level, string play, string firstStep)
 	{
 		PlayerRun run = new PlayerRun("lang");

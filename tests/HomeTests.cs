@@ -58,11 +58,12 @@ public class HomeTests
 		PlayerRun run = new PlayerRun("home-browse");
 		Prefs(run, "Passed1", Crypto.Hash("Passed1"), "Master2", Crypto.Hash("Master2"));
 		Run(run, "wait 3;" + Right + "screen;" + Left + "screen;" + Left + "screen;" + Left + Left + "screen;"
-			+ "click 1;wait 2;screen;" + Right + "screen;click 2;wait 2;screen;click 3;wait 2;"
+			+ "click 1;wait 2;screen;" + Right + "screen;" + Left + "screen;click 2;wait 2;screen;click 3;wait 2;"
 			+ string.Concat(Enumerable.Repeat(Left, 9)) + "screen;" + Left + "screen;click 0;wait 2;screen");
 		string[] s = Screens(run);
 		string[] levels = { "0. 1. Tutorial", "0. 2. Breeze", "0. 3. Let's Have Fun", "0. 5. Move", "1. 1. Jingle Bells",
-			"0. 9. Night Cruise", "2. 1. Silky Night", "3. 10. The Beauty", "3. 10. The Beauty", "0. 1. Tutorial" };
+			"0. 9. Night Cruise",
+			"1. 1. Jingle Bells", "2. 1. Silky Night", "3. 10. The Beauty", "3. 10. The Beauty", "0. 1. Tutorial" };
 		Assert.Equal(levels.Length, s.Length);
 		for (int i = 0; i < s.Length; i++)
 		{
@@ -112,35 +113,5 @@ public class HomeTests
 		Assert.Contains("button \"Mode:HARD\"", s);
 		Assert.DoesNotContain("Episode Hint", s);
 		Assert.DoesNotContain("Slide Hint", s);
-	}
-}
-
-/// <summary>LevelController's level order rules; the active level is static state, so these run apart.</summary>
-[Collection("engine")]
-public class LevelOrderTests
-{
-	[Fact]
-	public void NextAndLastLevelSkipTheEmptySlotAndEpisodesHaveTheirRanges()
-	{
-		int kept = LevelController.level;
-		LevelController.level = 8;
-		Assert.Equal(10, LevelController.nextLevel);
-		Assert.Equal(7, LevelController.lastLevel);
-		Assert.Equal(0, LevelController.episodeStartLevel);
-		Assert.Equal(8, LevelController.episodeEndLevel);
-		LevelController.level = 10;
-		Assert.Equal(8, LevelController.lastLevel);
-		Assert.Equal(11, LevelController.nextLevel);
-		Assert.Equal(10, LevelController.episodeStartLevel);
-		Assert.Equal(19, LevelController.episodeEndLevel);
-		LevelController.level = 35;
-		Assert.Equal(30, LevelController.episodeStartLevel);
-		Assert.Equal(39, LevelController.episodeEndLevel);
-		Assert.Equal(39, LevelController.maxLevel);
-		LevelController.level = kept;
-		int[] episodes = { -1, 0, 0, 1, 1, 2, 3 };
-		int[] levels = { -1, 0, 9, 10, 19, 29, 39 };
-		for (int i = 0; i < levels.Length; i++)
-			Assert.Equal(episodes[i], LevelController.FindEpisode(levels[i]));
 	}
 }

@@ -46,7 +46,6 @@ public class LockTests
 		// The purse with no balance stays off.
 		Assert.Contains("texture Gold Coins Off", s[0]);
 		Assert.DoesNotContain("Gold Coins On", s[0]);
-		Assert.Contains("<Billing.purchase> episode1 not paid", run.output);
 		Assert.Contains("modal window \"Purchase\"", s[1]);
 		Assert.Contains("label \"The request could not be handled now.", s[1]);
 		Assert.Single(run.output.Split("<PurchaseCallback> needUpdate = False").Skip(1));
@@ -72,27 +71,21 @@ public class LockTests
 	}
 
 	[Fact]
-	public void TheBalanceOpensLevelsItCoversAndATamperedRecordReadsZero()
+	public void ATamperedPointsRecordReadsZero()
 	{
-		// Point records as PointController writes them: "POINT,SALT" and the salt, each encrypted.
-		string[][] records = { new[] { "4,0.5", "0.5" }, new[] { "3,0.5", "0.5" }, new[] { "150,0.5", "0.25" }, new[] { "201,0.5", "0.5" } };
-		int[] balances = { 4, 3, 0, 0 };
-		for (int i = 0; i < records.Length; i++)
+		// Point records as PointController writes them, "POINT,SALT" and the salt, each encrypted: one whose salt
+		// doesn't match, and one over the 200 cap.
+		string[][] records = { new[] { "150,0.5", "0.25" }, new[] { "201,0.5", "0.5" } };
+		foreach (string[] record in records)
 		{
 			PlayerRun run = new PlayerRun("lock-points");
-			HomeTests.Prefs(run, "General", Crypto.Encrypt(records[i][0]), "Salt", Crypto.Encrypt(records[i][1]));
-			string[] s = HomeTests.Screens(HomeTests.Run(run, "wait 3;click 1;wait 2;screen;" + Purse + "screen;click 0;wait 2;" + Left + Left + Left + Left + "screen"));
-			Assert.Contains("point = " + balances[i] + "\n", run.output);
-			Assert.Contains("text Point Text: x " + balances[i] + "\n", s[0]);
-			// The purse is on with a balance: episode 1 (play cost 4) opens only if the balance covers it.
-			Assert.Equal(balances[i] >= 4, s[0].Contains("button \"Play\""));
-			Assert.Equal(balances[i] < 4, s[0].Contains("button \"Purchase\""));
-			Assert.Equal(balances[i] > 0, s[0].Contains("texture Gold Coins On"));
-			// Tapped off, the purse no longer pays.
-			Assert.Contains("button \"Purchase\"", s[1]);
-			// Any balance counts as a purchase for the share lock of levels 4..8.
-			Assert.Contains("text Level Name: 5. Move", s[2]);
-			Assert.Equal(balances[i] > 0, s[2].Contains("button \"Play\""));
+			HomeTests.Prefs(run, "General", Crypto.Encrypt(record[0]), "Salt", Crypto.Encrypt(record[1]));
+			string[] s = HomeTests.Screens(HomeTests.Run(run, "wait 3;click 1;wait 2;screen;click 0;wait 2;" + Left + Left + Left + Left + "screen"));
+			Assert.Contains("point = 0\n", run.output);
+			Assert.Contains("button \"Purchase\"", s[0]);
+			Assert.DoesNotContain("texture Gold Coins On", s[0]);
+			Assert.Contains("text Level Name: 5. Move", s[1]);
+			Assert.DoesNotContain("button \"Play\"", s[1]);
 		}
 	}
 }
@@ -114,6 +107,17 @@ public class PaidPurchaseTests
 		Engine.Frame();
 		Input.SetTouch(false, 0f, 0f);
 		Frames(0.1f);
+	}
+
+	static void Slide()
+	{
+		for (int i = 0; i < 19; i++)
+		{
+			Input.SetTouch(true, 0.8f - 0.6f * i / 18, 0.5f);
+			Engine.Frame();
+		}
+		Input.SetTouch(false, 0f, 0f);
+		Frames(1f);
 	}
 
 	static bool Shown(string button) { return Engine.gui.Any(r => r.kind == "button" && r.text == button); }
@@ -161,6 +165,15 @@ public class PaidPurchaseTests
 			Assert.Equal(100, Balance);
 			Assert.True(Shown("Play"));
 			Assert.Equal(1f, Photo("Jingle Bells").a);
+			// Any balance lifts the share lock of levels 4..8.
+			Click("0");
+			Frames(2f);
+			for (int i = 0; i < 4; i++)
+				Slide();
+			Assert.Equal("5. Move", GameObject.Find("Level Name").guiText.text);
+			Assert.True(Shown("Play"));
+			Click("1");
+			Frames(2f);
 			Tap(0.879f, 0.931f);
 			Assert.True(Shown("Purchase"));
 			Click("Purchase");

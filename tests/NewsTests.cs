@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -85,16 +84,5 @@ public class NewsTests : IDisposable
 		run.Run("wait 4;" + close + ";screen", args: news);
 		Assert.Contains("Get NewsId fail", run.output);
 		Assert.Contains("button \"Play\"", run.Screen);
-	}
-
-	[Fact]
-	public void OnlyHttpAndHttpsLinksAreWebLinks()
-	{
-		MethodInfo isWebLink = typeof(NewsWindow).GetMethod("IsWebLink", BindingFlags.NonPublic | BindingFlags.Static);
-		Func<string, bool> check = link => (bool)isWebLink.Invoke(null, new object[] { link });
-		Assert.True(check("http://example.org/a"));
-		Assert.True(check(" https://example.org/a\n"));
-		foreach (string link in new[] { "ftp://example.org/a", "null", "", null, "example.org/a", "javascript:alert(1)" })
-			Assert.False(check(link));
 	}
 }

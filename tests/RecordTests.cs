@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
+[Collection("engine")]
 public class RecordTests
 {
 	const string Date = "2026-03-10 12:00:00", Lang = "en_US.UTF-8", Status = "click Status;wait 0.5;screen;";

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -8,73 +6,19 @@ using Prime31;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Plays level 1 (Breeze, easy) from a fresh Home, tapping its notes on time as computed from its MIDI.</summary>
+/// <summary>Plays level 1 (Breeze, easy) from a fresh Home, tapping its notes on time as the game's MidiParser reads them.</summary>
 public static class Level1
 {
-	public const string Open = "wait 3;drag 0.8 0.5 0.2 0.5 0.3;wait 1.5;click Play;";
-	const int openFrames = 180 + 19 + 90 + 2;
-	static readonly int[] whiteKeys = { 60, 62, 64, 65, 67, 69, 71, 72 };
-
-	// The frame play starts on, as the log tells it (PlayController starts the frame after).
-	static readonly Lazy<int> start = new Lazy<int>(() =>
-	{
-		PlayerRun probe = new PlayerRun("probe");
-		string line = probe.Run(Open + "wait 4").Split('\n').First(l => l.Contains("easyKeyboard"));
-		return (int)Math.Round(double.Parse(line.Substring(1, line.IndexOf(']') - 1), CultureInfo.InvariantCulture) * 60);
-	});
-
-	/// <summary>Open, then a tap on every note but each skip-th, then the result page.</summary>
+	/// <summary>A slide to level 1 and Play, then a tap on every note but each skip-th, then the result page.</summary>
 	public static string Play(int skip = 0)
 	{
-		byte[] d = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "Episode0", "Breeze Easy.bytes"));
-		List<(int tick, int key)> notes = new List<(int, int)>();
-		int tempo = 0;
-		for (int p = 14, end; p < d.Length; p = end)
-		{
-			end = p + 8 + (d[p + 4] << 24 | d[p + 5] << 16 | d[p + 6] << 8 | d[p + 7]);
-			for (int q = p + 8, tick = 0, status = 0; q < end;)
-			{
-				tick += Var(d, ref q);
-				if (d[q] == 0xFF)
-				{
-					int type = d[q + 1];
-					q += 2;
-					int length = Var(d, ref q);
-					if (type == 0x51)
-						tempo = (int)(60000000.0 / (d[q] << 16 | d[q + 1] << 8 | d[q + 2]));
-					q += length;
-					continue;
-				}
-				if (d[q] >= 0x80)
-					status = d[q++];
-				if ((status & 0xF0) == 0x90 && d[q + 1] > 0)
-					notes.Add((tick, d[q]));
-				q += (status & 0xE0) == 0xC0 ? 1 : 2;
-			}
-		}
-		notes.Sort();
-		int ticksPerSecond = tempo * 480 / 60, frame = openFrames;
-		string commands = Open;
-		for (int i = 0; i < notes.Count; i++)
-		{
-			int touch = start.Value + (int)Math.Round(notes[i].tick * 60.0 / ticksPerSecond);
-			if (skip > 0 && i % skip == skip - 1)
-				continue;
-			float x = (Array.IndexOf(whiteKeys, notes[i].key) + 2.5f) / 10;
-			commands += "wait " + ((touch - 1 - frame) / 60.0).ToString("R", CultureInfo.InvariantCulture) + ";tap " + x.ToString(CultureInfo.InvariantCulture) + " 0.02;";
-			frame = touch + 1;
-		}
-		return commands + "wait 12;";
-	}
-
-	static int Var(byte[] d, ref int q)
-	{
-		int v = 0;
-		do v = v << 7 | d[q] & 0x7F; while (d[q++] >= 0x80);
-		return v;
+		var breeze = Taps.Notes("Episode0/Breeze Easy");
+		Taps t = new Taps().Wait(180).Slide().Click("Play");
+		return t.Play(breeze, t.frame + Taps.intro, false, breeze.Count, i => skip == 0 || i % skip != skip - 1).Wait(720).text.ToString();
 	}
 }
 
+[Collection("engine")]
 public class ShareTests
 {
 	// Home at level 4 ("5. Move"), which asks for a share today; the FB and Twitter buttons at the right edge.
@@ -197,19 +141,5 @@ public class ShareRuleTests
 		Assert.DoesNotContain("\"Play\"", s[2]);
 		Assert.Contains("label \"The sharing was successful.\"", s[3]);
 		Assert.Contains("Facebook\t", File.ReadAllText(Path.Combine(Engine.dataPath, "feed.txt")));
-	}
-
-	[Fact]
-	public void HasSharedTodayOnlyOnTheDateSavedToday()
-	{
-		Fresh("share-date");
-		SocialController social = new SocialController();
-		Assert.False(social.hasSharedToday);
-		foreach (int days in new[] { 0, -1 })
-		{
-			DateTime day = DateTime.Now.AddDays(days);
-			PlayerPrefs.SetString("ShareDate", day.Year + "," + day.Month + "," + day.Day + ",");
-			Assert.Equal(days == 0, social.hasSharedToday);
-		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stands in for the game's news server (see src/NewsWindow.cs), which the game asks for
 // <serverPath><language>/NewsId.txt, News.jpg and NewsLink.txt. This one serves the files of a
-// folder over HTTP on 127.0.0.1 only: what is in the folder, 404 for anything else.
+// folder over HTTP on 127.0.0.1 only: a file of the folder, or 404.
 using System;
 using System.IO;
 using System.Net;
@@ -40,44 +40,17 @@ public class NewsServer
 		}
 	}
 
-	// The file under root that a URL path names, or null: nothing above root, no directories.
-	string Find(string urlPath)
-	{
-		string relative = Uri.UnescapeDataString(urlPath).TrimStart('/');
-		if (relative.IndexOf('\0') >= 0)
-			return null;
-		string path = Path.GetFullPath(Path.Combine(root, relative));
-		return path.StartsWith(root, StringComparison.Ordinal) && File.Exists(path) ? path : null;
-	}
-
 	void Serve(HttpListenerContext context)
 	{
 		HttpListenerResponse response = context.Response;
-		try
+		// The query (the game adds "?p=ticks" against caches) is not part of the file name.
+		string path = root + Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
+		if (File.Exists(path))
+			response.Close(File.ReadAllBytes(path), false);
+		else
 		{
-			// The query (the game adds "?p=ticks" against caches) is not part of the file name.
-			string path = Find(context.Request.Url.AbsolutePath);
-			bool get = context.Request.HttpMethod == "GET" || context.Request.HttpMethod == "HEAD";
-			if (!get || path == null)
-				response.StatusCode = get ? 404 : 405;
-			else
-			{
-				byte[] body = File.ReadAllBytes(path);
-				string ext = Path.GetExtension(path).ToLowerInvariant();
-				response.ContentType = ext == ".txt" ? "text/plain" : ext == ".jpg" ? "image/jpeg"
-					: ext == ".png" ? "image/png" : "application/octet-stream";
-				response.ContentLength64 = body.Length;
-				if (context.Request.HttpMethod == "GET")
-					response.OutputStream.Write(body, 0, body.Length);
-			}
+			response.StatusCode = 404;
 			response.Close();
-		}
-		catch (Exception)
-		{
-			// An unreadable file answers 500; a client that left, or a request the listener
-			// already answered itself (411), needs nothing more.
-			try { response.StatusCode = 500; response.Close(); }
-			catch (Exception) { try { response.Abort(); } catch (Exception) { } }
 		}
 	}
 }

@@ -64,12 +64,6 @@ namespace Prime31 {
 
 		public static void reauthorizeWithPublishPermissions(string[] asked, FacebookSessionDefaultAudience audience) {
 			Engine.Later(() => {
-				if (!sessionOpen) {
-					if (FacebookManager.reauthorizationFailedEvent != null) {
-						FacebookManager.reauthorizationFailedEvent(new P31Error("no open session"));
-					}
-					return;
-				}
 				foreach (string permission in asked) {
 					if (!permissions.Contains(permission)) {
 						permissions.Add(permission);

@@ -57,31 +57,18 @@ public static class PlayGameServices {
 		get { return Path.GetFullPath(Path.Combine(Engine.dataPath, "..", "cloud")); }
 	}
 
-	// What init and the toast settings were given (recorded only).
-	public static string clientId;
-	public static bool[] initFlags;
-	public static GPGToastPlacement welcomeBackToastPlacement;
-	public static int welcomeBackToastOffset;
-	public static GPGToastPlacement achievementToastPlacement;
-	public static int achievementToastOffset;
-
 	const string stateFile = "googleplay.txt";
 	static string signedInPlayer;
 	static Dictionary<int, string> stagedData = new Dictionary<int, string>();
 
+	// There are no toasts to place and no client to set up.
 	public static void init(string id, bool flag1, bool flag2, bool flag3) {
-		clientId = id;
-		initFlags = new bool[] { flag1, flag2, flag3 };
 	}
 
 	public static void setWelcomeBackToastSettings(GPGToastPlacement placement, int offset) {
-		welcomeBackToastPlacement = placement;
-		welcomeBackToastOffset = offset;
 	}
 
 	public static void setAchievementToastSettings(GPGToastPlacement placement, int offset) {
-		achievementToastPlacement = placement;
-		achievementToastOffset = offset;
 	}
 
 	public static bool isSignedIn() {
@@ -113,15 +100,8 @@ public static class PlayGameServices {
 		});
 	}
 
+	// The game calls these only when signed in.
 	public static void submitScore(string leaderboardId, long score) {
-		if (!isSignedIn()) {
-			Engine.Later(() => {
-				if (GPGManager.submitScoreFailedEvent != null) {
-					GPGManager.submitScoreFailedEvent(leaderboardId, "not signed in");
-				}
-			});
-			return;
-		}
 		List<string[]> rows = DataFile.ReadAll(stateFile);
 		string[] row = Find(rows, "score", leaderboardId);
 		bool newBest = row == null || score > long.Parse(row[3]);
@@ -144,14 +124,6 @@ public static class PlayGameServices {
 	}
 
 	public static void unlockAchievement(string achievementId, bool showCompletionNotification) {
-		if (!isSignedIn()) {
-			Engine.Later(() => {
-				if (GPGManager.unlockAchievementFailedEvent != null) {
-					GPGManager.unlockAchievementFailedEvent(achievementId, "not signed in");
-				}
-			});
-			return;
-		}
 		List<string[]> rows = DataFile.ReadAll(stateFile);
 		bool newlyUnlocked = Find(rows, "achievement", achievementId) == null;
 		if (newlyUnlocked) {
@@ -178,16 +150,7 @@ public static class PlayGameServices {
 	}
 
 	public static void updateCloudDataForKey(int key, bool useRemoteDataForConflict) {
-		string data;
-		if (!isSignedIn() || !stagedData.TryGetValue(key, out data)) {
-			string error = isSignedIn() ? "no state data set for key " + key : "not signed in";
-			Engine.Later(() => {
-				if (GPGManager.updateCloudDataForKeyFailedEvent != null) {
-					GPGManager.updateCloudDataForKeyFailedEvent(error);
-				}
-			});
-			return;
-		}
+		string data = stagedData[key];
 		string path = CloudFile(key);
 		Directory.CreateDirectory(Path.GetDirectoryName(path));
 		File.WriteAllText(path, data);
@@ -199,15 +162,15 @@ public static class PlayGameServices {
 	}
 
 	public static void loadCloudDataForKey(int key, bool useRemoteDataForConflict) {
-		string path = isSignedIn() ? CloudFile(key) : null;
-		string data = path != null && File.Exists(path) ? File.ReadAllText(path) : null;
+		string path = CloudFile(key);
+		string data = File.Exists(path) ? File.ReadAllText(path) : null;
 		Engine.Later(() => {
 			if (data != null) {
 				if (GPGManager.loadCloudDataForKeySucceededEvent != null) {
 					GPGManager.loadCloudDataForKeySucceededEvent(key, data);
 				}
 			} else if (GPGManager.loadCloudDataForKeyFailedEvent != null) {
-				GPGManager.loadCloudDataForKeyFailedEvent(path == null ? "not signed in" : "no cloud data for key " + key);
+				GPGManager.loadCloudDataForKeyFailedEvent("no cloud data for key " + key);
 			}
 		});
 	}
@@ -229,10 +192,6 @@ public static class PlayGameServices {
 
 	// Prints what is kept for the signed-in player, as the plugin's full-screen view shows it.
 	static void Show(string kind, string title) {
-		if (!isSignedIn()) {
-			Debug.Log("Google Play " + title + ": not signed in");
-			return;
-		}
 		List<string> lines = new List<string>();
 		foreach (string[] row in DataFile.ReadAll(stateFile)) {
 			if (row[0] == kind && row[1] == DataFile.Escape(signedInPlayer)) {

@@ -1,8 +1,7 @@
 // Stand-in for the Twitter plugin: TwitterCombo and TwitterManager (its events), as
-// SocialController calls them. The login dialog always signs in the local user
-// (TwitterCombo.userName). A status update, with or without an image file, is appended as one line
-// to feed.txt under the device's storage (Engine.dataPath) and answered as done on a later frame
-// (Engine.Later). A test may set TwitterCombo.failNextPost to make the next update fail instead.
+// SocialController calls them. The login dialog always signs in the local user. A status update,
+// with or without an image file, is appended as one line to feed.txt under the device's storage
+// (Engine.dataPath) and answered as done on a later frame (Engine.Later).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,20 +19,9 @@ namespace Prime31 {
 	}
 
 	public static class TwitterCombo {
-		// The local Twitter user who signs in.
-		public static string userName = "player1";
-		// Set by a test only: the error the next update fails with (then cleared); nothing is written.
-		public static string failNextPost;
-
-		// What init was given (recorded only).
-		public static string consumerKey;
-		public static string consumerSecret;
-
 		static string loggedInUser;
 
 		public static void init(string key, string secret) {
-			consumerKey = key;
-			consumerSecret = secret;
 		}
 
 		public static bool isLoggedIn() {
@@ -41,7 +29,7 @@ namespace Prime31 {
 		}
 
 		public static void showLoginDialog() {
-			string name = userName;
+			string name = "player1";
 			Engine.Later(() => {
 				loggedInUser = name;
 				if (TwitterManager.loginSucceededEvent != null) {
@@ -59,31 +47,18 @@ namespace Prime31 {
 		}
 
 		// Appends the update to feed.txt (Twitter, message, no link, image file name, image size)
-		// and answers with its id, its line number in the feed; or fails with an error.
+		// and answers with its id, its line number in the feed. The game posts only when logged in
+		// and its image file is there.
 		static void Post(string status, string imagePath) {
-			string error = failNextPost;
-			failNextPost = null;
-			if (error == null && !isLoggedIn()) {
-				error = "not logged in";
-			} else if (error == null && imagePath != null && !File.Exists(imagePath)) {
-				error = "no image file " + imagePath;
-			}
-			Dictionary<string, object> result = null;
-			if (error == null) {
-				string image = imagePath == null ? string.Empty : Path.GetFileName(imagePath);
-				long size = imagePath == null ? 0 : new FileInfo(imagePath).Length;
-				DataFile.Append("feed.txt", "Twitter", status, string.Empty, image, size.ToString());
-				result = new Dictionary<string, object>();
-				result["id"] = DataFile.LineCount("feed.txt").ToString();
-				result["user"] = loggedInUser;
-				result["text"] = status;
-			}
+			string image = imagePath == null ? string.Empty : Path.GetFileName(imagePath);
+			long size = imagePath == null ? 0 : new FileInfo(imagePath).Length;
+			DataFile.Append("feed.txt", "Twitter", status, string.Empty, image, size.ToString());
+			Dictionary<string, object> result = new Dictionary<string, object>();
+			result["id"] = DataFile.LineCount("feed.txt").ToString();
+			result["user"] = loggedInUser;
+			result["text"] = status;
 			Engine.Later(() => {
-				if (error != null) {
-					if (TwitterManager.requestDidFailEvent != null) {
-						TwitterManager.requestDidFailEvent(error);
-					}
-				} else if (TwitterManager.requestDidFinishEvent != null) {
+				if (TwitterManager.requestDidFinishEvent != null) {
 					TwitterManager.requestDidFinishEvent(result);
 				}
 			});

@@ -24,7 +24,7 @@ namespace UnityEngine.SocialPlatforms.GameCenter
 			Engine.Later(() => callback(true));
 		}
 
-		public static void ShowDefaultAchievementCompletionBanner(bool show) { Social.banner = show; }
+		public static void ShowDefaultAchievementCompletionBanner(bool show) { }
 	}
 }
 
@@ -49,7 +49,6 @@ namespace UnityEngine
 		static readonly LocalUser user = new LocalUser();
 		internal static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
 		internal static readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
-		internal static bool banner;
 
 		public static ILocalUser localUser { get { return user; } }
 

@@ -68,8 +68,6 @@ namespace UnityEngine
 		public static bool multiTouchEnabled;
 		public static readonly Compass compass = new Compass();
 		public static readonly Gyroscope gyro = new Gyroscope();
-		/// <summary>Keys held down; the player presses none (keys are read only on editor platforms).</summary>
-		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
 		/// <summary>The host's finger: touching or not, at screen fractions from the bottom left.</summary>
 		public static void SetTouch(bool touching, float x, float y)
@@ -101,7 +99,8 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return current.Length > 0 && current[0].phase == TouchPhase.Began; }
 		public static bool GetMouseButton(int button) { return current.Length > 0 && current[0].phase != TouchPhase.Ended; }
 		public static bool GetMouseButtonUp(int button) { return current.Length > 0 && current[0].phase == TouchPhase.Ended; }
-		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+		/// <summary>The device has no keys held down (keys are read only on editor platforms).</summary>
+		public static bool GetKey(KeyCode key) { return false; }
 
 		/// <summary>Whether the touch lands on an object's GUITexture or GUIText (for OnMouseDown).</summary>
 		internal static bool Hits(GameObject go)
