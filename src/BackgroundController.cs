@@ -227,9 +227,9 @@ public class BackgroundController : MonoBehaviour {
 		leftImage.enabled = true;
 	}
 
-	public  void  Drag (float offsetX) {
-		// Dragging is ignored while any transition is still running.
-		if (enabled) {
+	public  void  Drag (float offsetX, bool resting = false) {
+		// Dragging is ignored while any transition is still running, but not the return to rest.
+		if (enabled && !resting) {
 			return;
 		}
 
@@ -286,7 +286,7 @@ public class BackgroundController : MonoBehaviour {
 			}
 		}
 		// Puts the three images back at their resting x positions: -0.5, 0.5 and 1.5.
-		Drag (0f);
+		Drag (0f, true);
 
 		DisableEffect ();
 		if (LevelController.levelEffect != string.Empty) {

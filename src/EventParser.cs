@@ -107,7 +107,9 @@ public class EventParser : MonoBehaviour
 			if (timeAdvance > lockedDemoStartTime) timeAdvance = lockedDemoStartTime;
 			music.SetTime(lockedDemoStartTime);
 			timeStart = Time.realtimeSinceStartup - (lockedDemoStartTime - timeAdvance);
+			timePause = 0;
 		} else {
+			timePause = 0;
 			timeAdvance = 0;
 			music.SetTime(0);
 			timeStart = Time.realtimeSinceStartup;
@@ -116,7 +118,8 @@ public class EventParser : MonoBehaviour
 	
 	void OnDisable()
 	{
-		// Keeps the furthest point reached, so the next resume goes back to it.
+		// Keeps the furthest point reached since the last fresh start, so the next resume goes back
+		// to it.
 		if (timePlayed > timePause) {
 			timePause = timePlayed;
 		}

@@ -16,7 +16,7 @@ public class FPSCounter: MonoBehaviour {
 			// Uses unscaled real time so the reading stays correct when Time.timeScale changes.
 			int lastFrameCount = Time.frameCount;
 			float lastTime = Time.realtimeSinceStartup;
-			yield return new WaitForSeconds(frequency);
+			while (Time.realtimeSinceStartup - lastTime < frequency) yield return null;
 			float timeSpan = Time.realtimeSinceStartup - lastTime;
 			int frameCount = Time.frameCount - lastFrameCount;
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 
@@ -53,7 +54,7 @@ public class GuiController : MonoBehaviour
 
 	private Vector3 targetNotePos;
 	private Vector3 initVelocity;
-	private Vector3 velocity;
+	private Dictionary<GameObject, Vector3> velocity = new Dictionary<GameObject, Vector3>();
 
 	private Color colorText;
 	private Color colorDisplayFull;
@@ -423,9 +424,8 @@ public class GuiController : MonoBehaviour
 				// velocity instead of overwriting it with zero.
 				if (obj.rigidbody.useGravity)
 				{
-					// One velocity is kept for all notes; every note is launched with initVelocity
-					// and changes only under gravity, so after any frame they all move alike.
-					velocity = obj.rigidbody.velocity;
+					// Each note keeps its own velocity: gravity has changed it since its own launch.
+					velocity[obj] = obj.rigidbody.velocity;
 				}
 				obj.rigidbody.velocity = zero;
 				obj.rigidbody.useGravity = false;
@@ -441,7 +441,7 @@ public class GuiController : MonoBehaviour
 		{
 			if (obj.activeSelf)
 			{
-				obj.rigidbody.velocity = velocity;
+				obj.rigidbody.velocity = velocity[obj];
 				obj.rigidbody.useGravity = true;
 			}
 		}
@@ -464,6 +464,7 @@ public class GuiController : MonoBehaviour
 		for (byte i = 0; i <= 13; i++)
 		{
 			keyReminderCount[i] = 0;
+			longEffectCount[i] = 0;
 			ShowNoteOff(i);
 			HideLongEffect(i);
 		}

@@ -38,6 +38,7 @@ public class LightController : MonoBehaviour
 	private Vector3 endSunPosition;
 
 	private UIState state;
+	private UIState lightState;
 
 
 	private void Awake()
@@ -74,6 +75,27 @@ public class LightController : MonoBehaviour
 	// Update is called once per frame
 	private void Update()
 	{
+		// The main light fades on its own state, so Dim, Bright and Flash leave the sun and highlight
+		// cycle running.
+		switch (lightState)
+		{
+			case UIState.Dim:
+			case UIState.Bright:
+			case UIState.Flash:
+				time += lightFadeSpeed * Time.deltaTime;
+				// time rises by lightFadeSpeed per second, so with a speed of 1 the fade takes one
+				// second; Update then stops unless the sun cycle runs.
+				mainLight.intensity = Mathf.Lerp(currentLightIntensity, targetLightIntensity, time);
+
+				if (time >= 1)
+				{
+					mainLight.intensity = targetLightIntensity;
+					lightState = UIState.Stop;
+					enabled = state != UIState.Stop;
+				}
+				break;
+		}
+
 		switch (state)
 		{
 			case UIState.FadeIn:
@@ -134,22 +156,6 @@ public class LightController : MonoBehaviour
 					state = UIState.Wait;
 				}
 
-				break;
-
-			case UIState.Dim:
-			case UIState.Bright:
-			case UIState.Flash:
-				time += lightFadeSpeed * Time.deltaTime;
-				// time rises by lightFadeSpeed per second, so with a speed of 1 the fade takes one
-				// second; Update then stops.
-				mainLight.intensity = Mathf.Lerp(currentLightIntensity, targetLightIntensity, time);
-
-				if (time >= 1)
-				{
-					mainLight.intensity = targetLightIntensity;
-					state = UIState.Stop;
-					enabled = false;
-				}
 				break;
 
 			// general purpose code
@@ -249,7 +255,7 @@ public class LightController : MonoBehaviour
 		currentLightIntensity = mainLight.intensity;
 		targetLightIntensity = fullLightIntensity;
 		time = 0f;
-		state = UIState.Bright;
+		lightState = UIState.Bright;
 		enabled = true;
 	}
 
@@ -258,7 +264,7 @@ public class LightController : MonoBehaviour
 		currentLightIntensity = mainLight.intensity;
 		targetLightIntensity = darkLightIntensity;
 		time = 0f;
-		state = UIState.Dim;
+		lightState = UIState.Dim;
 		enabled = true;
 	}
 
@@ -268,7 +274,7 @@ public class LightController : MonoBehaviour
 		currentLightIntensity = mainLight.intensity;
 		targetLightIntensity = fullLightIntensity;
 		time = 0f;
-		state = UIState.Flash;
+		lightState = UIState.Flash;
 		enabled = true;
 	}
 }

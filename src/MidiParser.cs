@@ -194,11 +194,12 @@ public class MidiParser : MonoBehaviour {
 			default:
 				switch (code) {
 				case 0xf0:		// system exclusive message
-					// The search stops on the 0xf7 byte itself, and the next delta-time read
-					// begins there.
+					// The search stops on the 0xf7 byte itself, which is skipped so the next
+					// delta-time read begins after it.
 					while (data[dataIndex] != 0xf7) {
 						++dataIndex;
 					}
+					++dataIndex;
 					break;
 				case 0xff:		// meta events
 					code = data[dataIndex++];

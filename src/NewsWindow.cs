@@ -184,6 +184,8 @@ public class NewsWindow : MonoBehaviour
 		else
 		{
 			Debug.Log("Get NewsImage fail, error = " + wwwImage.error);
+			// Back to the saved id, so the next check fetches the picture again.
+			newsId = PlayerPrefs.GetString(NewsWindow.newsIdKey);
 		}
 	}
 	
@@ -247,7 +249,8 @@ public class NewsWindow : MonoBehaviour
 	
 	public void Show()
 	{
-		HomeController homeController = GameObject.Find("Game Controller").GetComponent<HomeController>();
+		GameObject gameController = GameObject.Find("Game Controller");
+		HomeController homeController = gameController ? gameController.GetComponent<HomeController>() : null;
 		// Show does nothing if the news was already shown, no picture is loaded, or the home
 		// controller is missing.
 		if(newsHasBeenShown || !newsTexture || !homeController)

@@ -43,7 +43,7 @@ public class PrizeController : MonoBehaviour
 		scoreController = GameObject.Find("Score Board(Clone)").GetComponent<ScoreController>();
 		
 		fullTextureColor = clearTextureColor = guiTexture.color;
-		fullTextColor = guiText.color;
+		fullTextColor = clearTextColor = guiText.color;
 		clearTextureColor.a = clearTextColor.a = 0;
 		
 		xSpeed = 0.05f;
@@ -170,7 +170,7 @@ public class PrizeController : MonoBehaviour
 		
 		//	Ios or Android
 		Vector2 touchPos;
-		for(int i = 0; i < Input.touchCount; i++)
+		for(int i = 0; i < Input.touchCount && !guiText.enabled; i++)
 		{
 			touchPos = Input.touches[i].position;
 			float x 		= touchPos.x / Screen.width;

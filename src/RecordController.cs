@@ -1199,8 +1199,8 @@ public class RecordController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only the first success is handled; later successes with an id already set do not check the
-	/// user or sync again.
+	/// Only the first success after start or a sign-out is handled; later successes with an id
+	/// already set do not check the user or sync again.
 	/// </summary>
 	void authenticationSucceededEvent(string param)
 	{
@@ -1233,6 +1233,8 @@ public class RecordController : MonoBehaviour
 	void userSignedOutEvent()
 	{
 		Debug.Log("userSignedOutEvent");
+		// The next sign-in may be another account, so it is checked and synced again.
+		goggleUserId = null;
 	}
 
 	void reloadDataForKeyFailedEvent(string error)

@@ -111,26 +111,24 @@ public class ScoreController : MonoBehaviour
 			diff=scoreTable.score-score;
 			if(diff>=8*scoreChange)
 				score+=8*scoreChange;
-			
-			if(diff>=scorePerfect)
+			else if(diff>=scorePerfect)
 				score+=scorePerfect;
-			else if(diff>scoreChange)
+			else if(diff>=scoreGood)
 				score+=scoreGood;
 			else
-				score+=scoreChange;
+				score+=diff;
 		}
 		else if(score>scoreTable.score)
 		{
 			diff=score-scoreTable.score;
 			if(diff>=8*scoreChange)
 				score-=8*scoreChange;
-			
-			if(diff>=scorePerfect)
+			else if(diff>=scorePerfect)
 				score-=scorePerfect;
-			else if(diff>scoreChange)
+			else if(diff>=scoreGood)
 				score-=scoreGood;
 			else
-				score-=scoreChange;
+				score-=diff;
 		}
 		
 		scoreText.text=score.ToString("N0");

@@ -185,9 +185,9 @@ public class StartPage : MonoBehaviour {
 				if (! LevelController.demo && ! hide) {
 					guageController.FadeIn();
 				}
-				// Disabling stops Update, so the camera must have settled by now; the fade phases
-				// take longer than cameraMoveTime.
-				enabled = false;
+				// Disabling stops Update, so it stays on while the camera still moves; a Hide can end
+				// the fades before cameraMoveTime.
+				enabled = cameraTime > 0.0f;
 			}
 		}
 	}
@@ -195,6 +195,7 @@ public class StartPage : MonoBehaviour {
 	private void Wait() {
 		time += Time.deltaTime;
 		if (time >= titleWaitTime) {
+			time = 0.0f;
 			state = UIState.FadeOut;
 		}
 	}

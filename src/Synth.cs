@@ -142,7 +142,7 @@ public class Synth : MonoBehaviour
 		}
 		
 		Voice voice;
-		if (keyVoices[key] != null) {
+		if ((keyVoices[key] != null) && (keyVoices[key].key == key)) {
 			voice = keyVoices[key];
 		} else {
 			voice = GetFreeVoice();
@@ -203,15 +203,15 @@ public class Synth : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Scans round-robin from the last index for a voice that is silent and whose key slot is
-	/// empty. After one full lap with none found, it stops and steals the voice it ended on.
+	/// Scans round-robin from the last index for a voice that is silent and not held by its key
+	/// slot. After one full lap with none found, it stops and steals the voice it ended on.
 	/// </summary>
 	Voice GetFreeVoice() // allocate voice
 	{
 		int count = 0;
 		
 		while (true) {
-			if ((keyVoices[voicePool[vIndex].key] == null) && (!voicePool[vIndex].source.isPlaying)) {
+			if ((keyVoices[voicePool[vIndex].key] != voicePool[vIndex]) && (!voicePool[vIndex].source.isPlaying)) {
 				break;
 			} else {
 				if (++vIndex == voicePoolSize) {

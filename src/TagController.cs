@@ -51,9 +51,8 @@ public class TagController : MonoBehaviour {
 		renderer.enabled = true;
 		enabled = true;
 		
-		// The particle burst is only for "Perfect"; effect is not null-checked here, unlike in
-		// Awake and Update.
-		if (str == "Perfect") {
+		// The particle burst is only for "Perfect", and only where there is a particle child.
+		if (str == "Perfect" && effect != null) {
 			effect.Play (false);
 		}
 	}

@@ -306,7 +306,9 @@ public class TutorialController : MonoBehaviour {
 	}
 
 	private void CheckPause() {
-		if (Input.GetMouseButtonDown(0))
+		// A touch also reads as a mouse press, so the mouse counts only without touches, and a touch
+		// only as it begins, so one press pauses once.
+		if (Input.touchCount == 0 && Input.GetMouseButtonDown(0))
 		{
 			Vector2 pos = Input.mousePosition;
 			float px = pos.x / Screen.width;
@@ -321,7 +323,7 @@ public class TutorialController : MonoBehaviour {
 			Vector2 touch = Input.touches[i].position;
 			float px = touch.x / Screen.width;
 			float py = touch.y / Screen.height;
-			if (px <= 0.1 && py >= 0.9) {
+			if (px <= 0.1 && py >= 0.9 && Input.touches[i].phase == TouchPhase.Began) {
 				Pause();
 			}
 		}

@@ -59,12 +59,13 @@ public class MidiParserTests
 	public void ParsesTempoSignatureRunningStatusBendsAndMergesTracks()
 	{
 		// 480 ticks a beat, 120 bpm, 3/4; track 1: C of 2 beats (running status, note off as velocity 0), a bend of
-		// a beat, E at 1560; track 2: D at 1440, merged after the bend's end on the same tick.
+		// a beat, E at 1560; track 2: a system-exclusive message, then D at 1440, merged after the bend's end on the
+		// same tick.
 		EventTable table = Parse("merge",
 			Track(0, 0xFF, 0x51, 3, 0x07, 0xA1, 0x20, 0, 0xFF, 0x58, 4, 3, 2, 24, 8, 0, 0xFF, 0x2F, 0),
 			Track(0, 0xC0, 1, 0, 0x90, 60, 100, 0x87, 0x40, 60, 0, 0, 0xE0, 0, 0x7F, 0x83, 0x60, 0xE0, 0, 0x40,
 				0x78, 0x90, 64, 90, 0x78, 0x80, 64, 0, 0, 0xFF, 0x2F, 0),
-			Track(0x8B, 0x20, 0x90, 62, 80, 0x3C, 0x80, 62, 0, 0, 0xFF, 0x2F, 0));
+			Track(0, 0xF0, 3, 0x7E, 0x09, 0xF7, 0x8B, 0x20, 0x90, 62, 80, 0x3C, 0x80, 62, 0, 0, 0xFF, 0x2F, 0));
 		Assert.Equal(120, table.tempo);
 		Assert.Equal(3, table.beatsPerMeasure);
 		Assert.Equal(480u, table.ticksPerBeat);

@@ -110,7 +110,7 @@ public class DemoTests
 	public void TutorialAsksAgainAfterAWrongKeyAndGoesBackToTheLongNoteAfterAnEarlyRelease()
 	{
 		PlayerRun run = new PlayerRun("tutorial-retry");
-		run.Run(TutorialToStep5 + "tap 0.35 0.02;wait 1;screen;tap 0.2 0.02;wait 1;screen;" + LongNoteToStep9
+		run.Run(TutorialToStep5 + "tap 0.35 0.02;wait 1;screen;tap 0.2 0.02;wait 0.1;screen;tap 0.05 0.95;wait 2;click Resume;wait 4;screen;" + LongNoteToStep9
 			+ "hold 0.45 0.02 0.3;wait 2;screen;click Next;wait 2;screen;wait 3;screen;click Next;wait 4;hold 0.45 0.02 1.5;wait 1;"
 			+ "click Next;wait 1;screen");
 		string[] s = Screens(run);
@@ -119,11 +119,15 @@ public class DemoTests
 		Assert.DoesNotContain("button \"Next\"", s[1]);
 		Assert.Contains("Tutorial Text: Good.", s[2]);
 		Assert.Contains("mesh Tag Text(Clone): Perfect", s[2]);
-		Assert.Contains("Tutorial Text: Please try again !", s[3]);
-		Assert.Contains("mesh Tag Text(Clone): Miss", s[3]);
-		Assert.Contains("Tutorial Text: There is another \"fireball\"", s[4]);
-		Assert.Contains("Tutorial Text: A blue token", s[5]);
-		Assert.Contains("note at (-0.07, 2.00, 6.05)", s[5]);
-		Assert.Contains("Tutorial Text: The COMBO counter", s[6]);
+		Assert.Contains("note at", s[2]);
+		// A pause (one touch, also read as a mouse press) and Resume: the note falls on and is gone.
+		Assert.Contains("Tutorial Text: Good.", s[3]);
+		Assert.DoesNotContain("note at", s[3]);
+		Assert.Contains("Tutorial Text: Please try again !", s[4]);
+		Assert.Contains("mesh Tag Text(Clone): Miss", s[4]);
+		Assert.Contains("Tutorial Text: There is another \"fireball\"", s[5]);
+		Assert.Contains("Tutorial Text: A blue token", s[6]);
+		Assert.Contains("note at (-0.07, 2.00, 6.05)", s[6]);
+		Assert.Contains("Tutorial Text: The COMBO counter", s[7]);
 	}
 }

@@ -13,8 +13,8 @@ using Xunit;
 sealed class Taps
 {
 	// Frames from the end of "click Play" to the music's start: Home fades out for 42 frames, then StartPage shows
-	// the title (30 in, 30 held, 15 out), READY twice (4 x 15) and GO (30 + 30), and the next frame starts play.
-	public const int intro = 238;
+	// the title (30 in, 30 held, 30 out), READY twice (4 x 15) and GO (30 + 30), and the next frame starts play.
+	public const int intro = 253;
 	public static readonly byte[] keyMap = { 0, 2, 4, 5, 7, 9, 11, 12 };
 	public readonly StringBuilder text = new StringBuilder();
 	public int frame;
@@ -182,6 +182,7 @@ public class PlayTests
 		Taps t = new Taps().Wait(180).Slide().Click("Play");
 		t.Play(breeze, t.frame + Taps.intro, false, 10).Wait(30).Tap(0.05, 0.95).Wait(60).Add("screen", 0).Wait(60).Add("screen", 0)
 			.Click("Resume").Wait(300).Add("screen", 0).Add("pause", 0).Wait(60).Add("resume", 0).Wait(180).Add("screen", 0)
+			.Click("Again").Wait(Taps.intro).Tap(0.05, 0.95).Wait(30).Click("Resume").Wait(Taps.intro + 60).Tap(0.05, 0.95).Wait(30).Add("screen", 0)
 			.Click("Home").Wait(300).Add("screen", 0);
 		PlayerRun run = new PlayerRun("play-pause");
 		string[] screens = run.Run(t.text.ToString(), args: new[] { "--google-user", Guid.NewGuid().ToString("N") }).Split("== screen:");
@@ -201,7 +202,17 @@ public class PlayTests
 		Assert.Contains("button \"Resume\"", screens[4]);
 		Func<string, int> seconds = screen => int.Parse(Regex.Match(Value(screen, "Time Value"), "0 m (\\d+) s").Groups[1].Value);
 		Assert.InRange(seconds(screens[4]), seconds(screens[1]) - 4, seconds(screens[1]));
-		Assert.Contains("text Level Name: 2. Breeze", screens[5]);
+		// Again, paused at once and resumed: back to the start of this play, not to the points paused before it.
+		Assert.InRange(seconds(screens[5]), 0, 2);
+		Assert.Contains("text Level Name: 2. Breeze", screens[6]);
+	}
+
+	[Fact]
+	public void APauseDuringTheIntroStillBringsTheCameraToRest()
+	{
+		ShareRuleTests.RunInProcess("play-intro-pause", "wait 3;drag 0.8 0.5 0.2 0.5 0.3;wait 2;click Play;wait 1.5;tap 0.05 0.95;wait 4");
+		Vector3 camera = GameObject.Find("Main Camera").transform.localPosition;
+		Assert.Equal(new[] { 0f, 1.5f, -2.5f }, new[] { camera.x, camera.y, camera.z });
 	}
 
 	[Fact]
@@ -232,6 +243,59 @@ public class PlayTests
 			.Select(x => key(x, x == 0.5 ? 0.3 : 0.02)));
 		play.mode = PlayMode.Drum;
 		Assert.Equal(new byte[] { 1, 3, 6, 8, 14 }, new[] { 0.1, 0.3, 0.6, 0.9, 0.5 }.Select(x => key(x, x == 0.5 ? 0.3 : 0.2)));
+	}
+
+	[Fact]
+	public void TheScoreCountsToItsTargetWithoutPassingIt()
+	{
+		ShareRuleTests.Fresh("score-steps");
+		GameObject board = new GameObject("Score Board(Clone)");
+		foreach (string name in new[] { "HighScore Value", "Score Value", "Factor Text" })
+		{
+			GameObject text = new GameObject(name);
+			text.AddComponent<GUIText>();
+			text.transform.parent = board.transform;
+		}
+		ScoreController score = board.AddComponent<ScoreController>();
+		Engine.Send(score, "Awake");
+		FieldInfo table = typeof(ScoreController).GetField("scoreTable", BindingFlags.NonPublic | BindingFlags.Instance);
+		GUIText shown = (GUIText)typeof(ScoreController).GetField("scoreText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(score);
+		Func<int, string> steps = target =>
+		{
+			ScoreTable t = (ScoreTable)table.GetValue(score);
+			t.score = target;
+			table.SetValue(score, t);
+			List<string> shownList = new List<string>();
+			for (int i = 0; i < 3; i++)
+			{
+				Engine.Send(score, "Update");
+				shownList.Add(shown.text);
+			}
+			return string.Join(" ", shownList);
+		};
+		// 800, 400 or 200 a frame, and a rest under 200 at once, as a multiplied score leaves it.
+		Func<int[], string> shows = values => string.Join(" ", values.Select(v => v.ToString("N0")));
+		Assert.Equal(shows(new[] { 800, 900, 900 }), steps(900));
+		Assert.Equal(shows(new[] { 1080, 1080, 1080 }), steps(1080));
+		Assert.Equal(shows(new[] { 880, 750, 750 }), steps(750));
+	}
+
+	[Fact]
+	public void TheSynthTakesASilentVoiceAndKeepsAHeldKeySounding()
+	{
+		Synth synth = new GameObject("Synth").AddComponent<Synth>();
+		for (int i = 0; i < synth.patchPool.Length; i++)
+			synth.patchPool[i] = new AudioClip("Patch " + i, 10f);
+		Engine.Send(synth, "Awake");
+		// Key 0 is held while key 3 is let go, faded and struck again; key 1 then takes a silent voice, not key 0's.
+		synth.NoteOn(3);
+		synth.NoteOn(0);
+		synth.NoteOff(3);
+		for (int i = 0; i < 10; i++)
+			Engine.Send(synth, "Update");
+		synth.NoteOn(3);
+		synth.NoteOn(1);
+		Assert.Contains(synth.GetComponentsInChildren<AudioSource>(), source => source.isPlaying && source.pitch == 1f);
 	}
 
 	[Fact]

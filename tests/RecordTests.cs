@@ -70,7 +70,9 @@ public class RecordTests
 		Assert.Contains(Row("7,000", 0), s[2]);
 		Assert.Contains(Row("1 / 9", 4), s[2]);
 
-		run.Run("wait 3;click No;wait 1;" + Status, Date, Lang, "--google-user", one);
+		// Declined, then signed in again from Status: the user is checked again; declined once more.
+		run.Run("wait 3;click No;wait 1;" + Status + "click OFF;wait 1;screen;click No;wait 1;" + Status, Date, Lang, "--google-user", one);
+		Assert.Contains("modal window \"Change User\"", run.output.Split("== screen:")[2]);
 		Assert.Contains("<PlatGameServices.signOut>", run.output);
 		Assert.Contains("button \"OFF\"", run.Screen);
 		Assert.DoesNotContain("\"Boards\"", run.Screen);

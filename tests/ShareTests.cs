@@ -99,7 +99,7 @@ public class ShareTests
 public class ShareRuleTests
 {
 	/// <summary>Starts the player afresh in this process with a new --data folder, typed commands and their output.</summary>
-	static string RunInProcess(string name, string commands)
+	internal static string RunInProcess(string name, string commands)
 	{
 		Fresh(name);
 		TextReader stdin = Console.In;
