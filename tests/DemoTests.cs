@@ -4,7 +4,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Issue 5: the demo of a level, the short demo of a locked level, and the Tutorial, run from Home.</summary>
+/// <summary>The demo of a level, the short demo of a locked level, and the Tutorial, run from Home.</summary>
 public class DemoTests
 {
 	const string ToLevel1 = "wait 3;drag 0.8 0.5 0.2 0.5 0.3;wait 2;";

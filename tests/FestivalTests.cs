@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Issue 10: festivals under faketime, the language from LANG, and the development aids on Home.</summary>
+/// <summary>Festivals under faketime, the language from LANG, and the development aids on Home.</summary>
 public class FestivalTests
 {
 	// From Home to level 5 (a level to share for).

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Issue 3: the game starts on Home; browsing, mode, status and relaunch, driven through the player.</summary>
+/// <summary>The game starts on Home; browsing, mode, status and relaunch, driven through the player.</summary>
 [Collection("engine")]
 public class HomeTests
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 6: level locks on Home, the points purse and purchases that billing answers unpaid, through the player.</summary>
+/// <summary>Level locks on Home, the points purse and purchases that billing answers unpaid, through the player.</summary>
 public class LockTests
 {
 	const string Left = "drag 0.8 0.5 0.2 0.5 0.3;wait 1;", Purse = "tap 0.879 0.931;wait 0.5;";

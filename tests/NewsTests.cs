@@ -4,7 +4,7 @@ using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Issue 9: the news window on Home, against the news server's replacement on a loopback port.</summary>
+/// <summary>The news window on Home, against the news server's replacement on a loopback port.</summary>
 public class NewsTests : IDisposable
 {
 	readonly string root = Path.Combine(Path.GetTempPath(), "news-tests", Guid.NewGuid().ToString("N"));
