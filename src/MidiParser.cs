@@ -19,8 +19,8 @@ public class MidiParser : MonoBehaviour {
 
 	public bool  ParseFile (string fileName) {
 		Debug.Log ("<ParseFile>: " + fileName);
-		UnityEngine.TextAsset e = Resources.Load(fileName) as TextAsset;
-		data = e != null ? e.bytes : null;
+		TextAsset asset = Resources.Load(fileName) as TextAsset;
+		data = asset != null ? asset.bytes : null;
 		if (data == null) {
 			Debug.LogError ("MIDI file read fail !");
 			return false;
@@ -32,7 +32,7 @@ public class MidiParser : MonoBehaviour {
 		tableIndex = 0;
 		dataIndex = 0;
 
-		if (ParseHeader ("MThd") != 6) {
+		if (ParseHeader (MidiConstant.HEADER_ID) != 6) {
 			Debug.LogError ("Header ID mis-matched !");
 			return false;
 		}
@@ -58,14 +58,14 @@ public class MidiParser : MonoBehaviour {
 	}
 	
 	private bool  ParseTrack (int track) {
-		uint bytes = ParseHeader ("MTrk");
+		uint bytes = ParseHeader (MidiConstant.TRACK_ID);
 		if (bytes == 0) {
 			Debug.LogError ("Track ID mis-matched !");
 			return false;
 		}
 
 		// End of this track's chunk; events are read until dataIndex reaches it.
-		uint index = dataIndex + bytes;
+		uint trackEnd = dataIndex + bytes;
 		// Two tables are used in turn: iTable holds the merge of earlier tracks and eTable gets it
 		// merged with this track by tick. With 3 tracks, track 0 goes to table 0, track 1 merges
 		// into table 1, and track 2 merges back into table 0.
@@ -80,7 +80,7 @@ public class MidiParser : MonoBehaviour {
 		byte patch = 0;
 		bool pitchBent = false;
 
-		while (dataIndex < index) {
+		while (dataIndex < trackEnd) {
 			tick += ParseValue();
 
 			// Earlier events whose tick is at or before the current one are copied in first, which
@@ -94,7 +94,7 @@ public class MidiParser : MonoBehaviour {
 			// A byte with no high bit means running status, so the last channel message is used
 			// again and this byte is read as data.
 			if ((code & 0x80) != 0) {
-				channelMessage = (byte)(code & 0xf0);
+				channelMessage = (byte)(code & MidiConstant.MSG_MASK);
 				++dataIndex;
 			}
 
@@ -105,11 +105,11 @@ public class MidiParser : MonoBehaviour {
 			e.duration = 0;
 			byte key;
 			switch (channelMessage) {
-			case 0x80:		// note off
-			case 0x90:		// note on
+			case MidiConstant.MSG_NOTEOFF:		// note off
+			case MidiConstant.MSG_NOTEON:		// note on
 				// Key is stored relative to MIDI note 60. A note below 60 wraps around as a byte
 				// and gets caught by the range check.
-				key = (byte)(data[dataIndex++] - 60);
+				key = (byte)(data[dataIndex++] - MidiConstant.BASE_C);
 				if (key >= 13) {
 					Debug.LogError ("Key is out of range: " + key);
 					key %= 12;
@@ -118,37 +118,37 @@ public class MidiParser : MonoBehaviour {
 				e.tick = tick;
 				// A note on with velocity 0 counts as note off, so both forms give code 0x0ppk and
 				// FindDuration can match it against its note on.
-				if (data[dataIndex++] == 0 || channelMessage == 0x80) {
-					e.code = 0;
+				if (data[dataIndex++] == 0 || channelMessage == MidiConstant.MSG_NOTEOFF) {
+					e.code = EventConstant.NOTE_OFF;
 				} else {
-					e.code = 0x1000;
+					e.code = EventConstant.NOTE_ON;
 				}
 				// Code layout: bit 12 is on/off, bits 8 to 11 are the patch, and the low bits are
 				// the key.
-				e.code |= (uint)patch << 8;
+				e.code |= (uint)patch << EventConstant.PATCH_SHIFT;
 				e.code |= key;
 				eTable.events[eTable.count++] = e;
 				break;
 
-			case 0xb0:		// controller
+			case MidiConstant.MSG_CTRL:		// controller
 				switch (data[dataIndex++]) {
-				case 7:		// volume
+				case MidiConstant.CTRL_VOL:		// volume
 					e.tick = tick;
-					e.code = 0x2200;
+					e.code = EventConstant.VOLUME;
 					e.code |= data[dataIndex++];
 					eTable.events[eTable.count++] = e;
 					break;
-				case 10:		// pan
+				case MidiConstant.CTRL_PAN:		// pan
 					e.tick = tick;
 					code = data[dataIndex++];
 					// Pan is reduced to three values: centre 0x40, full left 0x00 or full right
 					// 0x7f.
 					if (code == 0x40) {
-						e.code = 0x2140;
+						e.code = EventConstant.PAN_CENTER;
 					} else if (code < 0x40) {
-						e.code = 0x2100;
+						e.code = EventConstant.PAN_LEFT;
 					} else {
-						e.code = 0x217f;
+						e.code = EventConstant.PAN_RIGHT;
 					}
 					eTable.events[eTable.count++] = e;
 					break;
@@ -158,33 +158,33 @@ public class MidiParser : MonoBehaviour {
 				}
 				break;
 
-			case 0xc0:		// patch
+			case MidiConstant.MSG_PATCH:		// patch
 				patch = data[dataIndex++];
-				if (patch >= 13 && patch != 15) {
+				if (patch >= 13 && patch != MidiConstant.PATCH_DRUM) {
 					Debug.LogError ("Patch is out of range: " + patch);
 					patch = 0;
 				}
 				break;
 
-			case 0xd0:		// pressure
+			case MidiConstant.MSG_PRESS:		// pressure
 				++dataIndex;
 				break;
 
-			case 0xe0:		// pitch
+			case MidiConstant.MSG_BEND:		// pitch
 				uint pitch = (((uint)data[dataIndex++] | ((uint)data[dataIndex++] << 7)) & 0x3fff);
 				// Only crossing the 10239 threshold makes an event: 0x207f when a bend starts and
 				// 0x2000 when it ends, so FindDuration can pair them.
 				if (pitchBent) {
 					if (pitch <= 10239) {
 						e.tick = tick;
-						e.code = 0x2000;
+						e.code = EventConstant.BEND_OFF;
 						eTable.events[eTable.count++] = e;
 						pitchBent = false;
 					}
 				} else {
 					if (pitch > 10239) {
 						e.tick = tick;
-						e.code = 0x207f;
+						e.code = EventConstant.BEND_ON;
 						eTable.events[eTable.count++] = e;
 						pitchBent = true;
 					}
@@ -193,21 +193,21 @@ public class MidiParser : MonoBehaviour {
 
 			default:
 				switch (code) {
-				case 0xf0:		// system exclusive message
+				case MidiConstant.MSG_SYSTEM:		// system exclusive message
 					// The search stops on the 0xf7 byte itself, which is skipped so the next
 					// delta-time read begins after it.
-					while (data[dataIndex] != 0xf7) {
+					while (data[dataIndex] != MidiConstant.EOX) {
 						++dataIndex;
 					}
 					++dataIndex;
 					break;
-				case 0xff:		// meta events
+				case MidiConstant.MSG_META:		// meta events
 					code = data[dataIndex++];
 					bytes = ParseValue();
 					switch (code) {
-					case 0x2f:		// end of track
+					case MidiConstant.META_END:		// end of track
 						break;
-					case 0x51:		// tempo
+					case MidiConstant.META_TEMPO:		// tempo
 						uint t = (((uint)data[dataIndex++] << 16) | ((uint)data[dataIndex++] << 8) | ((uint)data[dataIndex++]));
 						// Tempo is turned from microseconds per beat into beats per minute. For
 						// example 500000 gives 120. It is cut to a byte, so any tempo above 255
@@ -215,7 +215,7 @@ public class MidiParser : MonoBehaviour {
 						eTable.tempo = (byte)(60000000 / t);
 						Debug.Log ("Tempo = "+eTable.tempo);
 						break;
-					case 0x58:		// time signature
+					case MidiConstant.META_TIME:		// time signature
 						eTable.beatsPerMeasure = data[dataIndex];
 						dataIndex += bytes;
 						break;
@@ -234,9 +234,8 @@ public class MidiParser : MonoBehaviour {
 
 			if (eTable.count != lastCount) {
 				lastCount = eTable.count; 
-				// 2048 is taken as the table capacity, and the track is rejected once it reaches
-				// that many events.
-				if (lastCount >= 2048) {
+				// The track is rejected once it fills the table.
+				if (lastCount >= EventTable.eventTableSize) {
 					Debug.LogError ("Out of table size ! " + lastCount);
 					return false;
 				}
@@ -283,7 +282,7 @@ public class MidiParser : MonoBehaviour {
 	/// follow. For example 0x81 0x00 gives 128.
 	/// </summary>
 	private uint  ParseValue () {
-		uint result = (uint)0;
+		uint result = 0;
 		byte value;
 
 		do {
@@ -303,7 +302,7 @@ public class MidiParser : MonoBehaviour {
 
 		for (; i < eventTable.count; i++) {
 			code = eventTable.events[i].code;
-			if ((code & 0xf000) == 0x1000) {
+			if ((code & EventConstant.NOTE_MASK) == EventConstant.NOTE_ON) {
 				// The matching note off is the next event with the same patch and key and bit 12
 				// clear.
 				for (j = i, target = code & 0xfff; j < eventTable.count && eventTable.events[++j].code != target; ) ;
@@ -325,8 +324,8 @@ public class MidiParser : MonoBehaviour {
 				}
 
 				lastOnTick = eventTable.events[i].tick;
-			} else if (code == 0x207f) {
-				for (j = i, target = 0x2000; j < eventTable.count && eventTable.events[++j].code != target; ) ;
+			} else if (code == EventConstant.BEND_ON) {
+				for (j = i, target = EventConstant.BEND_OFF; j < eventTable.count && eventTable.events[++j].code != target; ) ;
 				if (j >= eventTable.count) {
 					Debug.LogError ("Can't find duration, event: "+i+", code = "+code.ToString ("X"));
 					return false;
