@@ -38,19 +38,19 @@ public class StatusWindow : MonoBehaviour {
 		scoreController = GameObject.Find("Score Board(Clone)").GetComponent<ScoreController>();
 		// Fractions of the screen size: the window spans 80% by 60%, centred with 10% and 20%
 		// margins.
-		windowPos = new Rect(0.099999994f * Screen.width, 0.19999999f * Screen.height, 0.8f * Screen.width, 0.6f * Screen.height);
+		windowPos = new Rect((1 - windowWidth) / 2 * Screen.width, (1 - windowHeight) / 2 * Screen.height, windowWidth * Screen.width, windowHeight * Screen.height);
 		// Width is divided by the aspect factor so the platform icon stays close to square on
 		// screens wider than 4:3.
-		platformButtonPos = new Rect(0f * Screen.width, 0f * Screen.height, 0.12f * Screen.width / Device.screenFactor, 0.16f * Screen.height);
-		platformOnOffButtonPos = new Rect(0f * Screen.width, 0.22000001f * Screen.height, 0.12f * Screen.width, 0.1f * Screen.height);
-		leaderBoardButtonPos = new Rect(0.3f * Screen.width, 0.49f * Screen.height, 0.2f * Screen.width, 0.1f * Screen.height);
-		achievementButtonPos = new Rect(0.06000001f * Screen.width, 0.49f * Screen.height, 0.2f * Screen.width, 0.1f * Screen.height);
-		okButtonPos = new Rect(0.54f * Screen.width, 0.49f * Screen.height, 0.2f * Screen.width, 0.1f * Screen.height);
+		platformButtonPos = new Rect(0f * Screen.width, 0f * Screen.height, platformButtonWidth * Screen.width / Device.screenFactor, platformButtonHeight * Screen.height);
+		platformOnOffButtonPos = new Rect(0f * Screen.width, 0.22000001f * Screen.height, platformButtonWidth * Screen.width, 0.1f * Screen.height);
+		leaderBoardButtonPos = new Rect((windowWidth * 0.5f - buttonWidth / 2) * Screen.width, 0.49f * Screen.height, buttonWidth * Screen.width, buttonHeight * Screen.height);
+		achievementButtonPos = new Rect((windowWidth * 0.2f - buttonWidth / 2) * Screen.width, 0.49f * Screen.height, buttonWidth * Screen.width, buttonHeight * Screen.height);
+		okButtonPos = new Rect((windowWidth * 0.8f - buttonWidth / 2) * Screen.width, 0.49f * Screen.height, buttonWidth * Screen.width, buttonHeight * Screen.height);
 		for (int i=0; i<lableLineCount; i++) {
 			// Rows use fractions of the window height: row i starts at 0.6*H*(0.2 + 0.12*i -
 			// 0.06), e.g. row 0 at 0.084*H, with label and value sharing the same y.
-			labelPos[i] = new Rect(0.08f * Screen.width, 0.6f * Screen.height * (1.0f - topLineY + labelHeight * i - 0.5f * labelHeight), labelWidth * Screen.width, labelHeight * Screen.height);
-			valuePos[i] = new Rect(0.5f * Screen.width, 0.6f * Screen.height * (1.0f - topLineY + labelHeight * i - 0.5f * labelHeight), valueWidth * Screen.width, labelHeight * Screen.height);
+			labelPos[i] = new Rect(0.08f * Screen.width, windowHeight * Screen.height * (1.0f - topLineY + labelHeight * i - 0.5f * labelHeight), labelWidth * Screen.width, labelHeight * Screen.height);
+			valuePos[i] = new Rect(0.5f * Screen.width, windowHeight * Screen.height * (1.0f - topLineY + labelHeight * i - 0.5f * labelHeight), valueWidth * Screen.width, labelHeight * Screen.height);
 		}
 		// Stays hidden until Show is called; isDone reads this flag.
 		enabled = false;
