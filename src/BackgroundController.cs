@@ -382,16 +382,16 @@ public class BackgroundController : MonoBehaviour {
 	
 	private void  EnableEffect (string effectName) {
 		Debug.Log ("<EnableEffect> level = " + LevelController.level + " effect: " + effectName);
-		foreach (GameObject gameObject in backgroundEffects) {
-			if (gameObject.name == effectName) {
-				gameObject.SetActive (true);
+		foreach (GameObject effect in backgroundEffects) {
+			if (effect.name == effectName) {
+				effect.SetActive (true);
 			}
 		}
 	}
 
 	private void  DisableEffect () {
-		foreach (GameObject gameObject in backgroundEffects) {
-			gameObject.SetActive (false);
+		foreach (GameObject effect in backgroundEffects) {
+			effect.SetActive (false);
 		}
 	}
 }

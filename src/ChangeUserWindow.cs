@@ -61,9 +61,9 @@ public class ChangeUserWindow : MonoBehaviour {
 		ChangeUserCallBack = callback;
 
 		// The status window is turned off so the two windows do not appear together.
-		StatusWindow statusWindowa = GameObject.Find ("Status Window").GetComponent <StatusWindow> ();
-		if (statusWindowa.enabled) {
-			statusWindowa.enabled = false;
+		StatusWindow statusWindow = GameObject.Find ("Status Window").GetComponent <StatusWindow> ();
+		if (statusWindow.enabled) {
+			statusWindow.enabled = false;
 		}
 
 		enabled = true;

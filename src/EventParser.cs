@@ -257,7 +257,7 @@ public class EventParser : MonoBehaviour
 		tickOk = eventTable.ticksPerBeat / beatOk;
 		
 		// 30/tempo seconds is half a beat; 0.25 s at tempo 120.
-		guiController.SetTimeHalfBeat((float)30 / (float)tempo);
+		guiController.SetTimeHalfBeat(30f / (float)tempo);
 		
 		timePlayed = 0;
 		timeEnd = 0;
@@ -533,10 +533,10 @@ public class EventParser : MonoBehaviour
 								guiController.ShowBendOn();
 								
 								if (playController != null) {
-									guiController.ShowHit((byte)Synth.keyPoolSize); // bend
+									guiController.ShowHit(Synth.keyPoolSize); // bend
 								}
 								
-								armedKeyPool.DeleteArmedKey((byte)Synth.keyPoolSize);
+								armedKeyPool.DeleteArmedKey(Synth.keyPoolSize);
 								break;
 							}
 							
@@ -547,7 +547,7 @@ public class EventParser : MonoBehaviour
 								guiController.ShowBendOff();
 								
 								if (evt.duration >= tickLong) {
-									guiController.HideLongEffect((byte)Synth.keyPoolSize);	// bend
+									guiController.HideLongEffect(Synth.keyPoolSize);	// bend
 								}							
 								break;
 							}

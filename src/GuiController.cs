@@ -207,11 +207,11 @@ public class GuiController : MonoBehaviour
 		// padding gui
 		foreach (GUITexture texture in GetComponentsInChildren<GUITexture>())
 		{
-			Vector3 try_scale = texture.transform.localScale;
+			Vector3 scale = texture.transform.localScale;
 			// Width is divided by the screen factor so the textures keep their shape, and pixel x
 			// offsets scale with the screen width.
-			try_scale.x /= Device.screenFactor;
-			texture.transform.localScale = try_scale;
+			scale.x /= Device.screenFactor;
+			texture.transform.localScale = scale;
 
 			Rect rect = texture.pixelInset;
 			rect.x = (int)(rect.x * (Screen.width / Device.referenceScreenWidth));

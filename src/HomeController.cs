@@ -341,7 +341,7 @@ public class HomeController : MonoBehaviour
 			}
 			Synth mainSynth = GetComponent<Synth>();
 			Synth festivalSynth = festivalObject.GetComponent<Synth>();
-			for (int i = 0; i < 13; i++)
+			for (int i = 0; i < Synth.keyPoolSize; i++)
 			{
 				mainSynth.patchPool[i] = festivalSynth.patchPool[i];
 			}

@@ -132,7 +132,7 @@ public class PrizeController : MonoBehaviour
 			{
 				// The type advances every 3 seconds from the start type, wrapping at 3; with start
 				// type 2, at 4 s it is (2 + 1) % 3 = 0.
-				int nextType = (int) (orgType + time / 3) % 3;
+				int nextType = (int) (orgType + time / 3) % prizeTypes;
 				if(nextType != type)
 				{
 					type = nextType;

@@ -197,14 +197,14 @@ public class ResultTable : MonoBehaviour
 				pos *= 10;
 			}
 
-			if ((int)(current / pos) < (int)(target / pos))
+			if (current / pos < target / pos)
 			{
 				current += pos;
 				return current;
 			}
 			else
 			if (target < 0 &&
-				((int)(current / pos) > (int)(target / pos)))
+				(current / pos > target / pos))
 			{
 				current -= pos;
 				return current;
